@@ -1,0 +1,75 @@
+using NAudio.Wave;
+using py.Common;
+
+namespace py.Utils
+{
+    public class NAudioDialoguePlayerUtil
+    {
+        private bool _isPlaying = false;                                                   //是否正在播放音频
+        private IWavePlayer? player = null;           //播放器
+
+        private MediaFoundationReader? reader = null;
+        public static readonly NAudioDialoguePlayerUtil instance = new();
+        private string _url;
+
+        private NAudioDialoguePlayerUtil()
+        {
+            player = new WaveOutEvent();
+        }
+
+        public void Play(string url)
+
+        {
+            //重新播放改变url
+
+            _url = url;
+
+            if (player.PlaybackState != PlaybackState.Stopped)
+            {
+                player?.Stop();
+                player?.Dispose();
+            }
+            //如果想播放网络文件MediaFoundationReader就行还支持AAC
+            reader = new MediaFoundationReader(url);
+
+            player = new WaveOutEvent();
+
+            //监听音频播放停止
+            player.Init(reader);
+            player.PlaybackStopped += OnPlaybackStopped;
+            player?.Play();
+            _isPlaying = true;
+        }
+
+        /// <summary>
+        /// 释放执行播放
+        /// </summary>
+        public void DisPose()
+        {
+            if (player != null)
+            {
+                player?.Stop();
+                player?.Dispose();
+                _isPlaying = false;
+            }
+        }
+
+        /// <summary>
+        /// 音频播放完成
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnPlaybackStopped(object sender, StoppedEventArgs e)
+        {
+            if (_isPlaying)
+            {
+                Delegate_DialoguePlayStopped.Send = "0";
+            }
+        }
+
+        public static NAudioDialoguePlayerUtil Instance
+        {
+            get { return instance; }
+        }
+    }
+}
