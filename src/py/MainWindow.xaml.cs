@@ -116,14 +116,14 @@ namespace py
         }
 
         /// <summary>
-        /// Startup check against the server: deletes a leftover "培音.old" in the working directory,
+        /// Startup check against the server: deletes the "py.old" that Update_Mandatory leaves in the working directory,
         /// then reads the GrayControl reply. When status is "0" it stores the record key and ID on
         /// APP, saves the anchor detail version, and compares versions.
         /// </summary>
         private async void GetControl()
         {
             string dir = Directory.GetCurrentDirectory();
-            string filePath = Path.Combine(dir, "培音.old");
+            string filePath = Path.Combine(dir, "py.old");
             if (File.Exists(filePath))
             {
                 File.Delete(filePath);
@@ -280,7 +280,7 @@ namespace py
         /// Clears the login form and then removes the login overlay before adding it, so repeated
         /// calls leave a single copy on the layer.
         /// </summary>
-        public void ShowLoginPopup(object sender, RoutedEventArgs e)
+        public void ShowLoginPopup(object sender = null, RoutedEventArgs e = null)
         {
             loginView.ClearText();
             if (adornerLogin != null)
@@ -302,7 +302,7 @@ namespace py
         /// Swaps the login popup for the VIP popup. Removing before adding keeps a single copy, and
         /// a failing ad-click report is swallowed so the popup still shows.
         /// </summary>
-        public async void ShowVipPopup(object sender, MouseButtonEventArgs e)
+        public async void ShowVipPopup(object sender = null, MouseButtonEventArgs e = null)
         {
             if (adornerLogin != null)
             {
@@ -577,7 +577,7 @@ namespace py
         /// WeChat prompt and any other value the Alipay prompt. ShowPayRQCodePopup must follow to
         /// replace the spinner with the code image.
         /// </summary>
-        public void ShowPayRQCodeLoadingPopup(string payWay, string status)
+        public void ShowPayRQCodeLoadingPopup(string payWay, string status = null)
         {
             adornerLayer.Add(adornerPayRQCode);
             if (payWay == "0")

@@ -65,6 +65,9 @@ namespace py.Common
         //广告
         public static string BaseUrl_advertisement = "https://ser.voice-app.example/bizad/ad/winpyeEvent";
 
+        // 无水印、视频转录
+        public static string BaseUrl_Tuiwen = "https://ser.voice-app.example/tuiwen";
+
         #endregion
     }
 }

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NPOI.SS.Formula.Functions;
 using py.Api;
-using py.Controls;
 using py.Models;
 using py.Utils;
 using System;

@@ -470,6 +470,22 @@ namespace py.UserComponent
         }
 
         /// <summary>
+        /// 登录状态改变后重置导入面板：各栏可用，加载条隐藏，旧结果清空
+        /// </summary>
+        public void ChangeStatus()
+        {
+            foreach (string type in new string[] { "1", "2", "3" })
+            {
+                ChangeLoadingStatus_Copywriting(type, "0");
+                ChangeResultShowStatus_Copywriting(type, "0");
+            }
+            improtCopywritingOfLink_import.Text = "";
+            improtCopywritingOfLink_text.Text = "";
+            improtCopywritingOfMedio_text.Text = "";
+            improtCopywritingOfText_text.Text = "";
+        }
+
+        /// <summary>
         /// 检查登录状态和会员状态
         /// </summary>
         /// <returns></returns>

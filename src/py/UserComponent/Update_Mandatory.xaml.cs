@@ -49,6 +49,23 @@ namespace py.UserComponent
         
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            // 下载失败：删除不完整的文件，提示错误，回到第一个面板
+            if (e.Cancelled || e.Error != null)
+            {
+                string partialPath = Path.Combine(Directory.GetCurrentDirectory(), "py_update.new");
+                if (File.Exists(partialPath))
+                {
+                    File.Delete(partialPath);
+                }
+                if (e.Error != null)
+                {
+                    MessageBox.Show(e.Error.Message);
+                }
+                showMandatoryUpdatePopup.Visibility = Visibility.Visible;
+                showDownloadPropress.Visibility = Visibility.Collapsed;
+                showDownloadComplete.Visibility = Visibility.Collapsed;
+                return;
+            }
             showMandatoryUpdatePopup.Visibility = Visibility.Collapsed;
             showDownloadPropress.Visibility = Visibility.Collapsed;
             showDownloadComplete.Visibility = Visibility.Visible;

@@ -44,6 +44,9 @@ namespace py.UserComponent
         }
         private void UserInfoView_Loaded(object sender, RoutedEventArgs e)
         {
+            // Runs on Loaded rather than in the constructor; the stored userImage setting must
+            // hold an absolute URI or the Uri constructor throws.
+            userImage.ImageSource = new BitmapImage(new Uri(Utils.UserInfo.GetSettingString("userImage").ToString()));
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using py.Common;
 using py.Models;
-using py.Services;
 using py.Utils;
 
 namespace py.Views

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using py.Common;
 using py.Models;
-using py.Services;
 
 namespace py.Views
 {

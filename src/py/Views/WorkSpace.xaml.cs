@@ -181,6 +181,10 @@ namespace py.Views
                 // A voice counts as a match only if both id and name are equal; the first match
                 // wins.
                 DubbingAnchorModel dubbingAnchor = DubbingAnchore_all.FirstOrDefault(anchor => anchor.id == anchorId && anchor.name == anchorName_);
+                if (dubbingAnchor == null)
+                {
+                    return;
+                }
                 dubbingAnchorModel = dubbingAnchor;
                 isEmotionAnchor = false;
                 anchorIcon.ImageSource = new BitmapImage(new Uri(dubbingAnchor.icon, UriKind.Absolute));

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Drawing.Drawing2D;
 using py.Api;
 using py.Utils;
-using py.Component;
 
 namespace py.UserComponent.ToolsComponent
 {

@@ -1,11 +1,10 @@
-using HandyControl.Data;
 using NAudio.CoreAudioApi;
 using NAudio.Wave;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using sylelix.Api;
-using sylelix.Common;
-using sylelix.Utils;
+using py.Api;
+using py.Common;
+using py.Utils;
 using System;
 using System.Collections;
 using System.Linq;
@@ -16,7 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace sylelix.UserComponent
+namespace py.UserComponent
 {
     /// <summary>
     /// Synth.xaml 的交互逻辑
