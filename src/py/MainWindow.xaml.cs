@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using py.Api;
 using py.Common;
+using py.DB;
 using py.Models;
 using py.UserComponent;
 using py.UserComponent.ToolsComponent;
