@@ -9,8 +9,6 @@
  * arrive through static delegate events, and ChangePlayStatus switches between the three play
  * buttons.
  */
-using HandyControl.Themes;
-using HandyControl.Tools.Extension;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using py.Api;

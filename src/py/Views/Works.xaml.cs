@@ -1,4 +1,3 @@
-using HandyControl.Tools.Extension;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -13,7 +13,6 @@ using py.Utils;
 using py.CkPlayer;
 using TextBox = System.Windows.Controls.TextBox;
 using ComboBox = System.Windows.Controls.ComboBox;
-using WPFDevelopers.Controls;
 using Grid = System.Windows.Controls.Grid;
 using py.FFmpeg;
 using System.Windows.Media.Effects;
