@@ -1,0 +1,21 @@
+using System.Linq;
+using py.Utils;
+using Xunit;
+
+namespace py.Tests
+{
+    /// <summary>Job 3: the polyphonic characters of a script, with their counts and readings.</summary>
+    public class PinyinTests
+    {
+        [Fact]
+        public void GetPinYinListListsEachPolyphonicCharacterOnceWithCountAndReadings()
+        {
+            var list = PinyinUtil.GetPinYinList("行人ABC，重新, 行!");
+            Assert.Equal(new[] { '行', '重' }, list.Select(w => w.Word));
+            Assert.Equal(new[] { 2, 1 }, list.Select(w => w.Count));
+            var readings = list[0].PolyphonicArray.Cast<Models.Pinyin>().Select(p => p.title).ToList();
+            Assert.Equal(new[] { "xing2", "hang2", "xing4", "hang4", "heng2" }, readings);
+            Assert.Contains("chong2", list[1].PolyphonicArray.Cast<Models.Pinyin>().Select(p => p.title));
+        }
+    }
+}
