@@ -10,6 +10,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using py.Api;
+using py.CkPlayer;
 using py.Common;
 using py.Models;
 using py.UserComponent;

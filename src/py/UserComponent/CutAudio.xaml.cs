@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using NAudio.CoreAudioApi;
 using NAudio.Wave;
+using py.CkPlayer;
 using py.FFmpeg;
 using py.Utils;
 

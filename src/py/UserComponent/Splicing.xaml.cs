@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
 using NAudio.Wave;
+using py.CkPlayer;
 using py.FFmpeg;
 using py.Utils;
 

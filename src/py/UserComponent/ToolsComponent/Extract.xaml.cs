@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using NAudio.Wave;
+using py.CkPlayer;
 using py.FFmpeg;
 using py.Utils;
 

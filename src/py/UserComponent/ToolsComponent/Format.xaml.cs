@@ -21,7 +21,6 @@ using py.CkPlayer;
 using System.IO;
 using TextBox = System.Windows.Controls.TextBox;
 using ComboBox = System.Windows.Controls.ComboBox;
-using WPFDevelopers.Controls;
 using Grid = System.Windows.Controls.Grid;
 using py.FFmpeg;
 using System.Windows.Documents;

@@ -8,6 +8,7 @@
  */
 using Microsoft.Win32;
 using NAudio.Wave;
+using py.CkPlayer;
 using py.FFmpeg;
 using py.Utils;
 using System;
