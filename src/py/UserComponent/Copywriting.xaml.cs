@@ -175,7 +175,7 @@ namespace py.UserComponent
                 {
                     if (strType == "docx" || strType == "doc")
                     {
-                        content = ReadDocxUtil.ReadFileContentDoc(fileName).Replace("<br>", "").Replace("&nbsp", "");
+                        content = ReadDocxUtil.ReadFileContentDoc(fileName).Replace("<br>", Environment.NewLine).Replace("&nbsp", "");
                     }
                     else
                     {

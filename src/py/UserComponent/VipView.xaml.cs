@@ -233,6 +233,7 @@ namespace py.UserComponent
 			{
 				userName.Text = "您还未登录";
 				userName2.Text = "您还未登录";
+				userName3.Text = "您还未登录";
 				svipTime.Text = "开通超级会员专享海量功能";
 				vipTime.Text = "开通会员专享海量功能";
 			}
@@ -516,14 +517,7 @@ namespace py.UserComponent
 						selectedVipCoupon.Visibility = Visibility.Visible;
 						selectedSvipCoupon.Visibility = Visibility.Collapsed;
 					}
-					else
-					{
-						unSelectedCoupon.Visibility = Visibility.Visible;
-						selectedVipCoupon.Visibility = Visibility.Collapsed;
-						selectedSvipCoupon.Visibility = Visibility.Collapsed;
-					}
-
-					if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && svipView.Visibility == Visibility.Visible)
+					else if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && svipView.Visibility == Visibility.Visible)
 					{
 						unSelectedCoupon.Visibility = Visibility.Collapsed;
 						selectedVipCoupon.Visibility = Visibility.Collapsed;

@@ -258,11 +258,8 @@ namespace py.Views
                 speed = Convert.ToInt32(speechSpeed.Value).ToString(),
                 anchorModel = anchorModel
             });
-            Boolean isSuccess = await Synth();
-            if (isSuccess)
-            {
-                _mainWindow.CloseLoadingSynth();
-            }
+            await Synth();
+            _mainWindow.CloseLoadingSynth();
             dialogueAnchorList.ItemsSource = dialogueAnchors;
             dialogueAnchorList.UpdateLayout();
             // The side switches after each add, so consecutive lines alternate between left and
