@@ -43,9 +43,6 @@ namespace py.Tests
         const string Sentence = "今天天气很好，我们一起去公园散步。";
         static readonly string Script = string.Concat(Enumerable.Repeat(Sentence, 20));
         static readonly HttpClient http = new HttpClient();
-        // The MAIN transport cannot run here: Request.requestSynth names MessageBox and Application in its body, so the
-        // runtime loads PresentationFramework as soon as it is called, on every path.
-        const string MainTransport = "Request.requestSynth loads PresentationFramework, which the tests do not have";
 
         // The advance block WorkSpace and DialogueDubbing send with Synth and ConnectAudio.
         static JObject Advance => new JObject { { "afterTextTime", "" }, { "beforeTextTime", "" }, { "loopTime", "-1" }, { "musicEndTime", -1 }, { "musicStartTime", 0 }, { "musicVolumeRatio", "1" }, { "textInterval", "1" }, { "textVolumeRatio", "1" } };
@@ -64,7 +61,7 @@ namespace py.Tests
             Assert.True(int.Parse(release[0].Replace(".", "")) <= 126);
         }
 
-        [Fact(Skip = MainTransport)]
+        [Fact]
         public async Task PreviewSplitsALongScriptAndEachFrameServesAudio()
         {
             var (_, urls) = await Synthesise(Script);
@@ -121,7 +118,7 @@ namespace py.Tests
             Assert.StartsWith("http", result["data"]["url"].ToString());
         }
 
-        [Fact(Skip = MainTransport)]
+        [Fact]
         public async Task SynthesisJoinsTheFramesMixesTheMusicAndSavesTheWork()
         {
             await LogIn("13800000002");
@@ -140,7 +137,7 @@ namespace py.Tests
             Assert.Equal("200", saved["code"].ToString());
         }
 
-        [Fact(Skip = MainTransport)]
+        [Fact]
         public async Task DialogueJoinsLinesInDifferentVoices()
         {
             JArray anchors = (JArray)(await RequestApi.getAnchorDatas(null))["anchors"];
@@ -159,7 +156,7 @@ namespace py.Tests
             Assert.True(await Seconds(joined["intactOssUrl"].ToString()) > await Seconds(first) + 0.5);
         }
 
-        [Fact(Skip = MainTransport)]
+        [Fact]
         public async Task MyWorksListsTheSavedWorkUntilItIsDeleted()
         {
             await LogIn("13800000003");

@@ -59,17 +59,7 @@ namespace py.Api
             JObject aaa = JObject.Parse(result);
             if (aaa.ContainsKey("code") && "200" != aaa["code"].ToString())
             {
-                System.Windows.MessageBoxResult boxResult = System.Windows.MessageBox.Show(aaa["message"].ToString(), "提示", System.Windows.MessageBoxButton.OKCancel);
-
-                if (boxResult == System.Windows.MessageBoxResult.OK && aaa["message"].ToString().Contains("字符") && aaa["message"].ToString().Contains("购买") && ("1" == UserInfo.GetSettingString("vipStatus") || "1" == UserInfo.GetSettingString("isinsvip")))
-                {
-                    MainWindow _mainWindow = System.Windows.Application.Current.Windows
-                  .Cast<System.Windows.Window>()
-                  .FirstOrDefault(window => window is MainWindow) as MainWindow;
-
-                    _mainWindow.ShowVipPopup_CharacterPack();
-                }
-
+                ShowRefusal(aaa);
                 return null;
             }
 
@@ -77,6 +67,23 @@ namespace py.Api
             string responseData = AesUtil.Decrypt(responseCiphertext, "winp" + key + aeskey, "");
             Console.WriteLine("responseData---------------" + responseData);
             return JObject.Parse(responseData);
+        }
+
+        /// <summary>
+        /// 合成接口拒绝时提示用户；字符不足且已是会员时打开字符包购买页。单独成方法，合成请求本身不加载界面程序集
+        /// </summary>
+        private static void ShowRefusal(JObject aaa)
+        {
+            System.Windows.MessageBoxResult boxResult = System.Windows.MessageBox.Show(aaa["message"].ToString(), "提示", System.Windows.MessageBoxButton.OKCancel);
+
+            if (boxResult == System.Windows.MessageBoxResult.OK && aaa["message"].ToString().Contains("字符") && aaa["message"].ToString().Contains("购买") && ("1" == UserInfo.GetSettingString("vipStatus") || "1" == UserInfo.GetSettingString("isinsvip")))
+            {
+                MainWindow _mainWindow = System.Windows.Application.Current.Windows
+              .Cast<System.Windows.Window>()
+              .FirstOrDefault(window => window is MainWindow) as MainWindow;
+
+                _mainWindow.ShowVipPopup_CharacterPack();
+            }
         }
 
         /**
