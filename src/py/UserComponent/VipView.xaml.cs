@@ -57,8 +57,8 @@ namespace py.UserComponent
 		string paymentWay = "0";
 
 		/// <summary>
-		/// These initial instances are replaced in Vip_Loaded by the collections bound from the
-		/// view model, so later indexing always uses the bound lists.
+		/// The constructor and Vip_Loaded point these at the collections bound from the view model,
+		/// so indexing always uses the bound lists.
 		/// </summary>
 		Collection<VipInfoModel> VipInfoModels = new Collection<VipInfoModel>();
 		ObservableCollection<VipInfoModel> SVipInfoModels = new ObservableCollection<VipInfoModel>();
@@ -78,8 +78,13 @@ namespace py.UserComponent
 		{
 			InitializeComponent();
 			// The view model supplies the ItemsSource bindings that Vip_Loaded casts back into the
-			// list fields.
-			DataContext = new VipViewModel();
+			// list fields; they are handed on here too, since a gate may open a tab before Loaded.
+			VipViewModel vipViewModel = new VipViewModel();
+			DataContext = vipViewModel;
+			VipInfoModels = vipViewModel.VipInfoModels;
+			SVipInfoModels = vipViewModel.SVipInfoModels;
+			SVipInfoModels_ = vipViewModel.SVipInfoModels_;
+			CharacterPackInfoModels = vipViewModel.CharacterInfoModels;
 			Loaded += Vip_Loaded;
 			selectVipIndex = 0;
 			selectSvipIndex = 0;
