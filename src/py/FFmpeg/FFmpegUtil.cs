@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace py.FFmpeg
@@ -16,7 +17,7 @@ namespace py.FFmpeg
         /// </summary>
         public static bool CutAudio(string input, string output, string startSec, string endSec)
         {
-            return Run("-i", input, "-ss", startSec, "-to", endSec, output) != null && File.Exists(output);
+            return Write(output, "-i", input, "-ss", startSec, "-to", endSec);
         }
 
         /// <summary>
@@ -24,7 +25,7 @@ namespace py.FFmpeg
         /// </summary>
         public static bool Splicing(string first, string second, string output, string delaySec)
         {
-            return Run("-i", first, "-i", second, "-filter_complex", "[0:a]apad=pad_dur=" + delaySec + "[a];[a][1:a]concat=n=2:v=0:a=1", output) != null && File.Exists(output);
+            return Write(output, "-i", first, "-i", second, "-filter_complex", "[0:a]apad=pad_dur=" + delaySec + "[a];[a][1:a]concat=n=2:v=0:a=1");
         }
 
         /// <summary>
@@ -33,7 +34,7 @@ namespace py.FFmpeg
         public static bool AddBgm(string voice, string bgm, string output, string voiceVolume, string bgmVolume, int delaySec, int musicSec)
         {
             string filter = "[0:a]volume=" + voiceVolume + ",adelay=" + delaySec * 1000 + ":all=1[v];[1:a]volume=" + bgmVolume + "[m];[m][v]amix=inputs=2:duration=first:normalize=0";
-            return Run("-i", voice, "-stream_loop", "-1", "-i", bgm, "-filter_complex", filter, "-t", musicSec.ToString(), output) != null && File.Exists(output);
+            return Write(output, "-i", voice, "-stream_loop", "-1", "-i", bgm, "-filter_complex", filter, "-t", musicSec.ToString());
         }
 
         /// <summary>
@@ -43,9 +44,9 @@ namespace py.FFmpeg
         {
             if (channels == "0")
             {
-                return Run("-i", input, "-ar", sampleRate, "-b:a", bitRateK + "k", output) != null && File.Exists(output);
+                return Write(output, "-i", input, "-ar", sampleRate, "-b:a", bitRateK + "k");
             }
-            return Run("-i", input, "-ar", sampleRate, "-b:a", bitRateK + "k", "-ac", channels, output) != null && File.Exists(output);
+            return Write(output, "-i", input, "-ar", sampleRate, "-b:a", bitRateK + "k", "-ac", channels);
         }
 
         /// <summary>
@@ -53,7 +54,7 @@ namespace py.FFmpeg
         /// </summary>
         public static bool ExtractAudio(string inputMp4, string output)
         {
-            return Run("-i", inputMp4, "-vn", "-f", "mp3", output) != null && File.Exists(output);
+            return Write(output, "-i", inputMp4, "-vn", "-f", "mp3");
         }
 
         /// <summary>
@@ -61,7 +62,7 @@ namespace py.FFmpeg
         /// </summary>
         public static bool Format(string input, string output)
         {
-            return Run("-i", input, "-vn", output) != null && File.Exists(output);
+            return Write(output, "-i", input, "-vn");
         }
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace py.FFmpeg
         /// </summary>
         public static bool Md5(string inputMp4, string output)
         {
-            return Run("-i", inputMp4, "-c", "copy", "-metadata", "comment=" + Guid.NewGuid().ToString("N"), output) != null && File.Exists(output);
+            return Write(output, "-i", inputMp4, "-c", "copy", "-metadata", "comment=" + Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
@@ -87,7 +88,7 @@ namespace py.FFmpeg
             {
                 cut += "+between(t," + m.Groups[1].Value + "+" + pauseMs + "/1000," + m.Groups[2].Value + ")";
             }
-            return Run("-i", input, "-af", "asetnsamples=n=64,aselect='not(" + cut + ")',asetpts=N/SR/TB", output) != null && File.Exists(output);
+            return Write(output, "-i", input, "-af", "asetnsamples=n=64,aselect='not(" + cut + ")',asetpts=N/SR/TB");
         }
 
         /// <summary>
@@ -95,7 +96,15 @@ namespace py.FFmpeg
         /// </summary>
         public static bool Volume(string input, string output, string factor)
         {
-            return Run("-i", input, "-af", "volume=" + factor, output) != null && File.Exists(output);
+            return Write(output, "-i", input, "-af", "volume=" + factor);
+        }
+
+        /// <summary>
+        /// 运行 ffmpeg 写出 output（作为最后一个参数），成功且输出文件存在时返回 true
+        /// </summary>
+        private static bool Write(string output, params string[] args)
+        {
+            return Run(args.Append(output).ToArray()) != null && File.Exists(output);
         }
 
         /// <summary>
