@@ -272,6 +272,7 @@ namespace py
         /// </summary>
         public void checkedMenu_4()
         {
+            works.GoBack(null, null);
             Menu17.IsChecked = true;
             frame.NavigationService.Navigate(works);
             works.SelecteWorks();

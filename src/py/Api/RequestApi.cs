@@ -13,7 +13,7 @@ namespace py.Api
          * param resultType  结果json类型
          * param fileType  文件类型
          */
-        public static Task<JObject> Synth(JObject param = null)
+        public static Task<JObject> Synth(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1014&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "synthV2", param);
@@ -22,7 +22,7 @@ namespace py.Api
         /**
          * 根据 url 合成音频
          */
-        public static Task<JObject> SynthUrlApi(JObject param = null)
+        public static Task<JObject> SynthUrlApi(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1002&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "addMusic", param);
@@ -31,7 +31,7 @@ namespace py.Api
         /**
          * 原文本切划工具
          */
-        public static Task<JObject> SplitText(JObject param = null)
+        public static Task<JObject> SplitText(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1012&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "splitText", param);
@@ -40,7 +40,7 @@ namespace py.Api
         /**
          *  获取字幕信息 
          */
-        public static Task<JObject> GetLrc(JObject param = null)
+        public static Task<JObject> GetLrc(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1013&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "createLrc", param);
@@ -50,7 +50,7 @@ namespace py.Api
         /**
          *  合成视频首先把作品表中的信息保存记录
          */
-        public static Task<JObject> ConnectAudio(JObject param = null)
+        public static Task<JObject> ConnectAudio(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1017&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "connectAudio", param);
@@ -59,7 +59,7 @@ namespace py.Api
         /**
          *  合成视频
          */
-        public static Task<JObject> GenerateMp4(JObject param = null)
+        public static Task<JObject> GenerateMp4(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1004&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "generateMp4", param);
@@ -74,7 +74,7 @@ namespace py.Api
         /**
          * 1102获取音色类型
          */
-        public static Task<JObject> getAnchorType(JObject param = null)
+        public static Task<JObject> getAnchorType(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1102&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "GetAnchorTypeV2", param);
@@ -83,7 +83,7 @@ namespace py.Api
         /**
          * 1101获取音色数据
          */
-        public static Task<JObject> getAnchorDatas(JObject param = null)
+        public static Task<JObject> getAnchorDatas(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1101&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "GetAnchorDetailV2", param);
@@ -95,7 +95,7 @@ namespace py.Api
         /**
          * 1018 查询在线音乐列表
          */
-        public static Task<JObject> queryOnlineMusicList(JObject param = null)
+        public static Task<JObject> queryOnlineMusicList(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1018&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "QueryOnlineMusicList", param);
@@ -117,7 +117,7 @@ namespace py.Api
         /**
          * 1003 上传本地图片音频
          */
-        public static Task<JObject> uploadFileToOss(JObject param = null)
+        public static Task<JObject> uploadFileToOss(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1003&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "uploadFileToOss", param);
@@ -127,7 +127,7 @@ namespace py.Api
         /**
          * 1001查询用户自己的作品
          */
-        public static Task<JObject> getUserWorks_new(JObject param = null)
+        public static Task<JObject> getUserWorks_new(JObject param)
         {
             string requestUrl = Common.APP.Share_mainData + "/c=1001&v=3.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestWorks(requestUrl, "queryShareByUser", param);
@@ -136,7 +136,7 @@ namespace py.Api
         /**
          * 2001保存用户自己的作品
          */
-        public static Task<JObject> managerUserWorks(JObject param = null)
+        public static Task<JObject> managerUserWorks(JObject param)
         {
             string requestUrl = Common.APP.Share_mainData + "/c=2001&v=3.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin";
             return Request.requestWorks(requestUrl, "saveWork", param);
@@ -146,7 +146,7 @@ namespace py.Api
         /**
          * 2003删除用户自己的作品
          */
-        public static Task<JObject> deleteWorks(JObject param = null)
+        public static Task<JObject> deleteWorks(JObject param)
         {
             string requestUrl = Common.APP.Share_mainData + "/c=2003&v=3.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin";
             return Request.requestWorks(requestUrl, "delWork", param);
@@ -155,7 +155,7 @@ namespace py.Api
         /**
          * 1030获取账单
          */
-        public static Task<JObject> getBills(JObject param = null)
+        public static Task<JObject> getBills(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1030&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "GetBills", param);
@@ -164,7 +164,7 @@ namespace py.Api
         /**
          * 1138提交发票信息
          */
-        public static Task<JObject> SendInvoice(JObject param = null)
+        public static Task<JObject> SendInvoice(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1138&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "SendInvoice", param);
@@ -173,7 +173,7 @@ namespace py.Api
         /**
         * 1057 发送验证码
         */
-        public static Task<JObject> sendAuthCode(JObject param = null)
+        public static Task<JObject> sendAuthCode(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1057&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "SendAuthCode", param);
@@ -182,7 +182,7 @@ namespace py.Api
         /**
          *  1158 请求微信登录二维码
          */
-        public static Task<JObject> WxLoginQrcode(JObject param = null)
+        public static Task<JObject> WxLoginQrcode(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1158&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "WxLoginQrcode", param);
@@ -191,7 +191,7 @@ namespace py.Api
         /**
          *  1160 获取微信登录信息
          */
-        public static Task<JObject> GetWxLoginInfo(JObject param = null)
+        public static Task<JObject> GetWxLoginInfo(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1160&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "GetWxLoginInfo", param);
@@ -200,7 +200,7 @@ namespace py.Api
         /**
          *  1096 授权登录
          */
-        public static Task<JObject> thirdPartyLogin2(JObject param = null)
+        public static Task<JObject> thirdPartyLogin2(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1096&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "ThirdPartyLogin", param);
@@ -209,7 +209,7 @@ namespace py.Api
         /**
          * 1096 授权登录
          */
-        public static Task<JObject> thirdPartyLogin(JObject param = null)
+        public static Task<JObject> thirdPartyLogin(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1096&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "ThirdPartyLogin", param);
@@ -225,7 +225,7 @@ namespace py.Api
         /**
          * 微信支付条形码支付
          */
-        public static Task<JObject> getWXPayBarcode(JObject param = null)
+        public static Task<JObject> getWXPayBarcode(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1157&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "WXPayWin", param);
@@ -233,7 +233,7 @@ namespace py.Api
         /**
          * 支付宝的二维码
          */
-        public static Task<JObject> aliPayQRcode(JObject param = null)
+        public static Task<JObject> aliPayQRcode(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1164&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "AliPayQRcode", param);
@@ -269,7 +269,7 @@ namespace py.Api
         /**
          * 1026 获取模板类型
          */
-        public static Task<JObject> GetTemplateTypes(JObject param = null)
+        public static Task<JObject> GetTemplateTypes(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1026&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "GetTextSampleType", param);
@@ -288,7 +288,7 @@ namespace py.Api
         /**
         * Advertisement 广告
         */
-        public static Task<JObject> Advertisement(JObject param = null)
+        public static Task<JObject> Advertisement(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_advertisement;
             return Request.requestAdvertisement(requestUrl, "Advertisement", param);
@@ -302,7 +302,7 @@ namespace py.Api
         /**
          * 1114 获取时间戳
          */
-        public static Task<JObject> GetTimestamp(JObject param = null)
+        public static Task<JObject> GetTimestamp(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1114&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestTimeStamp(requestUrl, "GetTimestamp", param);
@@ -318,7 +318,7 @@ namespace py.Api
         /**
          * smallTools 比价下架视频
          */
-        public static Task<JObject> SmallTools(JObject param = null)
+        public static Task<JObject> SmallTools(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1005&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "smallTools", param);
@@ -329,7 +329,7 @@ namespace py.Api
         /**
          * Md5modify 视频MD5修改工具
          */
-        public static Task<JObject> Md5modify(JObject param = null)
+        public static Task<JObject> Md5modify(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_mainData + "/api/c=1010&v=2.2&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.requestSynth(requestUrl, "md5modify", param);
@@ -339,7 +339,7 @@ namespace py.Api
         /**
         * videoParse 视频解析
         */
-        public static Task<JObject> videoParse(JObject param = null)
+        public static Task<JObject> videoParse(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1108&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "VideoParse", param);
@@ -348,7 +348,7 @@ namespace py.Api
         /**
          *  GetRealAnchorDetail 获取专属音色详情
          */
-        public static Task<JObject> GetRealAnchorDetail(JObject param = null)
+        public static Task<JObject> GetRealAnchorDetail(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api/api.php?c=1084&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "GetRealAnchorDetail", param);
@@ -357,7 +357,7 @@ namespace py.Api
         /**
          *  WXRealVoiceOrder 专属音色微信支付
          */
-        public static Task<JObject> WXRealVoiceOrder(JObject param = null)
+        public static Task<JObject> WXRealVoiceOrder(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api/api.php?c=1087&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "WXRealVoiceOrder", param);
@@ -367,7 +367,7 @@ namespace py.Api
         /**
          * SendAdvice 提交意见建议
          */
-        public static Task<JObject> SendAdvice(JObject param = null)
+        public static Task<JObject> SendAdvice(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_data + "/api.php?c=1088&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin&d=" + Common.APP.MachineId;
             return Request.request(requestUrl, "SendAdvice", param);
@@ -388,7 +388,7 @@ namespace py.Api
         /**
          * RemoveWatermark 去水印
          */
-        public static Task<JObject> RemoveWatermark(JObject param = null)
+        public static Task<JObject> RemoveWatermark(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_Tuiwen + "/api/c=1032&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin";
             return Request.requestSWyc(requestUrl, "removeWatermark", param, "1032");
@@ -397,7 +397,7 @@ namespace py.Api
         /**
         * VideoParse 视频解析
         */
-        public static Task<JObject> VideoParse(JObject param = null)
+        public static Task<JObject> VideoParse(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_Tuiwen + "/api/c=1054&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin";
             return Request.requestSWyc(requestUrl, "videoTrans", param, "1054");
@@ -406,7 +406,7 @@ namespace py.Api
         /**
          * 无水印探针
          */
-        public static Task<JObject> GetTransResult(JObject param = null)
+        public static Task<JObject> GetTransResult(JObject param)
         {
             string requestUrl = Common.APP.BaseUrl_Tuiwen + "/api/c=1053&v=" + Common.APP.Version + "&t=" + Common.APP.TimeStamp + "&a=winpeiyin";
             return Request.requestSWyc(requestUrl, "getTransResult", param, "1053");

@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using py.Api;
+using py.Common;
 using py.Utils;
 using System;
 using System.Linq;
@@ -96,6 +97,8 @@ namespace py.UserComponent
         /// </summary>
         private void UseCopywritingForLink(object sender, RoutedEventArgs e)
         {
+            Delegate_Text.Send = improtCopywritingOfLink_text.Text;
+            _mainWindow.CloseCopywriting();
         }
 
 
@@ -142,6 +145,8 @@ namespace py.UserComponent
         /// </summary>
         private void UseCopywritingForMedio(object sender, RoutedEventArgs e)
         {
+            Delegate_Text.Send = improtCopywritingOfMedio_text.Text;
+            _mainWindow.CloseCopywriting();
         }
 
         /// <summary>
@@ -175,7 +180,7 @@ namespace py.UserComponent
                 {
                     if (strType == "docx" || strType == "doc")
                     {
-                        content = ReadDocxUtil.ReadFileContentDoc(fileName).Replace("<br>", Environment.NewLine).Replace("&nbsp", "");
+                        content = ReadDocxUtil.ReadFileContentDoc(fileName).Replace("<br>", "").Replace("&nbsp", "");
                     }
                     else
                     {
@@ -205,6 +210,8 @@ namespace py.UserComponent
         /// </summary>
         private void UseCopywritingForText(object sender, RoutedEventArgs e)
         {
+            Delegate_Text.Send = improtCopywritingOfText_text.Text;
+            _mainWindow.CloseCopywriting();
         }
 
         /// <summary>

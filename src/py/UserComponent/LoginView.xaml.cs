@@ -134,6 +134,7 @@ namespace py.UserComponent
             Newtonsoft.Json.Linq.JObject loginInfo = await Api.RequestApi.thirdPartyLogin2(param);
 
             Utils.UserInfo.UpdateSettingString("sid", loginInfo["sid"].ToString());
+            Utils.UserInfo.UpdateSettingString("userImage", "https://cdn.example/dyapp/image/touxiang2.png");
             Utils.UserInfo.UpdateSettingString("userId", loginInfo["userid"].ToString());
             GetUserInfo();
 

@@ -323,8 +323,6 @@ namespace py.Views
                 return;
             }
             string readAloudSwitch_ = UserInfo.GetSettingString("ReadAloudSwitch");
-            if (readAloudSwitch_ == "False")
-                return;
 
             // 设置样式高亮当前朗读文本
             this.tbk.TextEffects.Clear();
@@ -333,7 +331,7 @@ namespace py.Views
             int start = selectionStart;
             string text_All = this.tbk.Text;
             int currentTextIndex_ = text_All.IndexOf(selectedText, start);
-            if (currentTextIndex_ != -1)
+            if (currentTextIndex_ != -1 && readAloudSwitch_ != "False")
             {
                 var tex = new TextEffect();
                 string readAloudColor = UserInfo.GetSettingString("ReadAloudColor");

@@ -215,7 +215,7 @@ namespace py.UserComponent.ToolsComponent
                 // disposed right afterwards.
                 using (AudioFileReader audioFile = new AudioFileReader(SelectAudioUrl.ToString()))
                 {
-                    TotalTime = (int)audioFile.TotalTime.TotalSeconds;
+                    TotalTime = (int)Math.Ceiling(audioFile.TotalTime.TotalSeconds);
                 }
             }
         }
