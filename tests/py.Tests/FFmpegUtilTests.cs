@@ -70,13 +70,14 @@ namespace py.Tests
         }
 
         [Fact]
-        public void ShortenCutsALongPauseDownToThePause()
+        public void ShortenCutsEveryLongPauseDownToThePause()
         {
-            // 1 s tone, 2 s silence, 1 s tone: the 2 s pause becomes 0.5 s
+            // 110 times 0.5 s tone then 1 s silence, then a last tone: each pause becomes 0.5 s
+            // (less silenceremove's 20 ms detection window)
             string input = Out("pause.mp3");
-            Tool("ffmpeg", "-v", "error", "-f", "lavfi", "-i", "aevalsrc='if(between(t,1,3),0,0.5*sin(2*PI*440*t))':d=4", input);
+            Tool("ffmpeg", "-v", "error", "-f", "lavfi", "-i", "aevalsrc='if(lt(mod(t,1.5),0.5),0.5*sin(2*PI*440*t),0)':d=165.5", input);
             Assert.True(FFmpegUtil.Shorten(input, Out("short.mp3"), 500));
-            Assert.Equal(Duration(input) - 1.5, Duration(Out("short.mp3")), 0.1);
+            Assert.Equal(Duration(input) - 110 * 0.48, Duration(Out("short.mp3")), 1.0);
         }
 
         [Fact]

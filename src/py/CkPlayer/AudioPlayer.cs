@@ -1,4 +1,5 @@
 using NAudio.Wave;
+using System.IO;
 
 namespace py.CkPlayer
 {
@@ -20,10 +21,9 @@ namespace py.CkPlayer
         public void Play(string url, bool isSynth = false)
         {
             DisPose();
-            MediaFoundationReader reader = new MediaFoundationReader(url);
+            StreamMediaFoundationReader reader = new StreamMediaFoundationReader(new MemoryStream(File.ReadAllBytes(url)));
             player = new WaveOutEvent();
             player.Init(reader);
-            //播放停止（播完、Stop 或 DisPose）后释放文件，下次试听才能覆盖它
             player.PlaybackStopped += (sender, e) => reader.Dispose();
             player.Play();
         }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 
 namespace py.FFmpeg
 {
@@ -74,21 +73,12 @@ namespace py.FFmpeg
         }
 
         /// <summary>
-        /// 缩短停顿：先找出低于 -30dB、长于 pauseMs 的停顿，再删去每段停顿 pauseMs 之后的部分
+        /// 缩短停顿：低于 -30dB、长于 pauseMs 的停顿都只留下 pauseMs
         /// </summary>
         public static bool Shorten(string input, string output, int pauseMs)
         {
-            string log = Run("-i", input, "-af", "silencedetect=n=-30dB:d=" + pauseMs + "ms", "-f", "null", "-");
-            if (log == null)
-            {
-                return false;
-            }
-            string cut = "0";
-            foreach (Match m in Regex.Matches(log, @"silence_start: (\S+)[\s\S]*?silence_end: (\S+)"))
-            {
-                cut += "+between(t," + m.Groups[1].Value + "+" + pauseMs + "/1000," + m.Groups[2].Value + ")";
-            }
-            return Write(output, "-i", input, "-af", "asetnsamples=n=64,aselect='not(" + cut + ")',asetpts=N/SR/TB");
+            string pause = pauseMs + "ms";
+            return Write(output, "-i", input, "-af", "silenceremove=stop_periods=-1:stop_duration=" + pause + ":stop_threshold=-30dB:stop_silence=" + pause);
         }
 
         /// <summary>
