@@ -29,14 +29,31 @@ namespace ApiServer
         readonly object gate = new object();
         readonly Dictionary<string, string> authCodes = new Dictionary<string, string>();     // telephone → last code sent
         readonly Dictionary<string, string> tickets = new Dictionary<string, string>();       // ticket → senceid + device
+        readonly HashSet<string> scanned = new HashSet<string>();                             // tickets whose scan link was opened
         readonly Dictionary<string, JObject> users = new Dictionary<string, JObject>();       // authtype:authunionid → user
         readonly HashSet<string> signedIn = new HashSet<string>();
         readonly List<JObject> orders = new List<JObject>(), works = new List<JObject>(), advice = new List<JObject>();
         readonly Random random = new Random();
         int lastWork;
         public readonly Speech Speech;
+        readonly string scanUrl;
 
-        public Handlers(Speech speech) => Speech = speech;
+        public Handlers(Speech speech, string scanUrl)
+        {
+            Speech = speech;
+            this.scanUrl = scanUrl;
+        }
+
+        /// <summary>Marks a ticket scanned, as a phone would; false for a ticket never given.</summary>
+        public bool Scan(string ticket)
+        {
+            lock (gate)
+            {
+                if (!tickets.ContainsKey(ticket)) return false;
+                scanned.Add(ticket);
+                return true;
+            }
+        }
 
         /// <summary>Answers one request envelope {cmd, base, param}; a refusal (ok false) carries code, status, message, descinfo and info.</summary>
         public JObject Handle(JObject request, out bool ok)
@@ -81,14 +98,18 @@ namespace ApiServer
                 case "SendAuthCode":
                     string code = random.Next(1000, 10000).ToString();
                     authCodes[(string)p["telephone"] ?? ""] = code;
+                    // The SMS the user would get.
+                    Console.WriteLine("短信验证码 " + p["telephone"] + "：" + code);
                     return new JObject { ["status"] = "0", ["authcode"] = code };
                 case "WxLoginQrcode":
                     string ticket = Guid.NewGuid().ToString("N"), senceid = random.Next(100000, 1000000).ToString();
                     tickets[ticket] = senceid + "|" + device;
+                    // The phone's scan: opening this link stands for it.
+                    Console.WriteLine("微信扫码登录：打开 " + scanUrl + ticket);
                     return new JObject { ["status"] = "0", ["ticket"] = ticket, ["senceid"] = senceid };
                 case "GetWxLoginInfo":
-                    // No phone scans the code here: a ticket resolves at once to the identity of the device that asked for it.
-                    bool known = tickets.TryGetValue((string)p["ticket"] ?? "", out string entry) && entry.StartsWith(p["senceid"] + "|");
+                    // Until its scan link is opened a ticket stays empty; then it resolves to the identity of the device that asked for it.
+                    bool known = tickets.TryGetValue((string)p["ticket"] ?? "", out string entry) && entry.StartsWith(p["senceid"] + "|") && scanned.Contains((string)p["ticket"]);
                     string owner = known ? entry[(entry.IndexOf('|') + 1)..] : null;
                     return new JObject { ["status"] = "0", ["openid"] = known ? "o" + Hash("openid" + owner)[..16] : "", ["unionid"] = known ? "u" + Hash("unionid" + owner)[..16] : "" };
                 case "ThirdPartyLogin":

@@ -1,6 +1,6 @@
 // Stand-in for the vendor's API server that the client reaches through APP.BaseUrl_data, BaseUrl_mainData,
 // Share_mainData, BaseUrl_Tuiwen and BaseUrl_advertisement (issue 6). It listens on 127.0.0.1 only and reads
-// each request the way src/py/Api/Request.cs writes it; this file holds the transports and the file route,
+// each request the way src/py/Api/Request.cs writes it; this file holds the transports, the file and scan routes,
 // Handlers.cs the commands and Speech.cs the work done with espeak-ng and ffmpeg.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -31,12 +31,14 @@ namespace ApiServer
         public string ShareUrl => BaseUrl + "/share";
         public string TuiwenUrl => BaseUrl + "/tuiwen";
         public string AdUrl => BaseUrl + "/ad";
+        // A WeChat login ticket's scan link is this and the ticket.
+        public string ScanUrl => BaseUrl + "/scan/";
 
         Server(int port)
         {
             BaseUrl = "http://127.0.0.1:" + port;
             dir = Directory.CreateTempSubdirectory("apiserver-").FullName;
-            handlers = new Handlers(new Speech(dir, BaseUrl + "/files/"));
+            handlers = new Handlers(new Speech(dir, BaseUrl + "/files/"), ScanUrl);
             listener.Prefixes.Add(BaseUrl + "/");
             listener.Start();
             Task.Run(Loop);
@@ -66,8 +68,6 @@ namespace ApiServer
             stop.Wait();
         }
 
-        public void Stop() => Dispose();
-
         public void Dispose()
         {
             if (!listener.IsListening) return;
@@ -94,6 +94,11 @@ namespace ApiServer
             {
                 string raw = ctx.Request.RawUrl;
                 string area = raw.Split('/', '?')[1];
+                if (ctx.Request.HttpMethod == "GET" && area == "scan")
+                {
+                    response.StatusCode = handlers.Scan(Path.GetFileName(raw)) ? 200 : 404;
+                    return;
+                }
                 if (ctx.Request.HttpMethod == "GET")
                 {
                     string path = area == "files" ? handlers.Speech.File(Path.GetFileName(Uri.UnescapeDataString(raw))) : null;

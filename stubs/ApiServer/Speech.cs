@@ -148,8 +148,8 @@ namespace ApiServer
             if (Marks(text, s => "").Trim().Length == 0) throw new ArgumentException("没有要合成的文字");
             string taskId = (string)p["taskId"];
             if (string.IsNullOrEmpty(taskId)) taskId = Guid.NewGuid().ToString("N");
-            // WorkSpace sends speed steps around 0; the dialogue and synthesis panels send 0 to 100 with 50 as normal.
-            double speed = Number(p["speed"]), rate = Math.Abs(speed) <= 10 ? 1 + speed / 10 : speed / 50;
+            // WorkSpace, the only caller that sends isSrt, sends speed steps -2 to 6; the dialogue panel sends 0 to 100 with 50 as normal.
+            double speed = Number(p["speed"]), rate = p["isSrt"] != null ? 1 + speed / 10 : speed / 50;
             string mp3 = New(".mp3");
             Render(text, (string)p["anchor"] ?? "", rate, Number(p["isEmotion"]) == 1 ? (string)p["style"] : "", Number(p["degree"], 1), (int)Number(p["anchorVolume"], 100), mp3);
             tasks.GetOrAdd(taskId, id => new ConcurrentDictionary<int, string>())[(int)Number(p["currentFrame"])] = mp3;
@@ -213,8 +213,9 @@ namespace ApiServer
             System.IO.File.Delete(wav);
         }
 
-        // The script marks WorkSpace leaves in the text: [字=pinyin] keeps the character, [儿] is said, [N秒] becomes what pause gives.
-        static string Marks(string text, Func<double, string> pause) => Regex.Replace(text, @"\[([^\[\]=]+)=[^\[\]]*\]|\[(\d+(?:\.\d+)?)秒\]|\[儿\]",
+        // The script marks the editors leave in the text: [字=pinyin] keeps the character, [儿] is said, a pause ([N秒] from WorkSpace,
+        // [N] from DialogueDubbing) becomes what pause gives.
+        static string Marks(string text, Func<double, string> pause) => Regex.Replace(text, @"\[([^\[\]=]+)=[^\[\]]*\]|\[(\d+(?:\.\d+)?)秒?\]|\[儿\]",
             m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? pause(double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)) : "儿");
 
         // The catalogue: every male/female variant of espeak-ng in each language; the second ones in Mandarin also carry the moods (type "9").

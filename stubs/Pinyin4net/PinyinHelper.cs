@@ -1,5 +1,5 @@
 // Stand-in for the Pinyin4net library: the Mandarin readings of a Han character, read from the
-// Unihan database (fields kMandarin and kHanyuPinyin) of Debian's unicode-data package. The
+// Unihan database (fields kMandarin, kHanyuPinyin, kXHC1983 and kTGHZ2013) of Debian's unicode-data package. The
 // unpacked file is the UNIHAN_READINGS environment variable (default below); .ci/run unpacks it.
 using System;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace Pinyin4net
         static Dictionary<char, List<string>> Load()
         {
             string path = Environment.GetEnvironmentVariable("UNIHAN_READINGS") ?? "/usr/share/unicode/Unihan_Readings.txt";
-            // Per character: the kMandarin readings first, then those of kHanyuPinyin.
+            // Per character: the kMandarin readings first, then those of the dictionary fields.
             var raw = new Dictionary<char, string>();
             foreach (string line in File.ReadLines(path))
             {
@@ -37,7 +37,7 @@ namespace Pinyin4net
                 {
                     raw[ch] = fields[2] + " " + known;
                 }
-                else if (fields[1] == "kHanyuPinyin")
+                else if (fields[1] == "kHanyuPinyin" || fields[1] == "kXHC1983" || fields[1] == "kTGHZ2013")
                 {
                     raw[ch] = known + " " + fields[2];
                 }

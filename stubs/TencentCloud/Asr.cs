@@ -25,7 +25,7 @@ namespace TencentCloud.Asr.V20190614
         {
             return new DescribeTaskStatusResponse
             {
-                Data = new TaskStatus { TaskId = req.TaskId, Status = 2, Result = "[0:0.000,0:0.000]  未进行语音识别：本机没有语音识别服务。\n" }
+                Data = new TaskStatus { Status = 2, Result = "[0:0.000,0:0.000]  未进行语音识别：本机没有语音识别服务。\n" }
             };
         }
     }
@@ -66,7 +66,6 @@ namespace TencentCloud.Asr.V20190614.Models
 
     public class TaskStatus
     {
-        public ulong? TaskId { get; set; }
         public long? Status { get; set; }
         public string Result { get; set; }
     }

@@ -16,23 +16,23 @@ namespace py.Tests
     /// <summary>The API server stand-in started once for ServerJobTests, with the program's settings and APP pointed at it.</summary>
     public sealed class ServerFixture : IDisposable
     {
-        readonly ApiServer.Server server = ApiServer.Server.Start(0);
+        public readonly ApiServer.Server Server = ApiServer.Server.Start(0);
 
         public ServerFixture()
         {
             string machineId = Guid.NewGuid().ToString("N");
             UserInfo.UpdateSettingString("machineId", machineId);
             APP.MachineId = machineId;
-            APP.BaseUrl_data = server.DataUrl;
-            APP.BaseUrl_mainData = server.MainUrl;
-            APP.Share_mainData = server.ShareUrl;
-            APP.BaseUrl_Tuiwen = server.TuiwenUrl;
-            APP.BaseUrl_advertisement = server.AdUrl;
+            APP.BaseUrl_data = Server.DataUrl;
+            APP.BaseUrl_mainData = Server.MainUrl;
+            APP.Share_mainData = Server.ShareUrl;
+            APP.BaseUrl_Tuiwen = Server.TuiwenUrl;
+            APP.BaseUrl_advertisement = Server.AdUrl;
         }
 
         public void Dispose()
         {
-            server.Dispose();
+            Server.Dispose();
         }
     }
 
@@ -43,6 +43,12 @@ namespace py.Tests
         const string Sentence = "今天天气很好，我们一起去公园散步。";
         static readonly string Script = string.Concat(Enumerable.Repeat(Sentence, 20));
         static readonly HttpClient http = new HttpClient();
+        readonly string scanUrl;
+
+        public ServerJobTests(ServerFixture fixture)
+        {
+            scanUrl = fixture.Server.ScanUrl;
+        }
 
         // The advance block WorkSpace and DialogueDubbing send with Synth and ConnectAudio.
         static JObject Advance => new JObject { { "afterTextTime", "" }, { "beforeTextTime", "" }, { "loopTime", "-1" }, { "musicEndTime", -1 }, { "musicStartTime", 0 }, { "musicVolumeRatio", "1" }, { "textInterval", "1" }, { "textVolumeRatio", "1" } };
@@ -193,6 +199,7 @@ namespace py.Tests
         public async Task WeChatLoginSignsInWithTheScannedTicket()
         {
             JObject qrcode = await RequestApi.WxLoginQrcode(new JObject { { "wxappid", "YOUR_WX_APP_ID_QRCODE" } });
+            (await http.GetAsync(scanUrl + qrcode["ticket"])).EnsureSuccessStatusCode();
             JObject info = await RequestApi.GetWxLoginInfo(new JObject { { "ticket", qrcode["ticket"] }, { "senceid", qrcode["senceid"] }, { "wxappid", "YOUR_WX_APP_ID_LOGIN" } });
             Assert.NotEqual("", info["openid"].ToString());
             Assert.NotEqual("", info["unionid"].ToString());
