@@ -175,6 +175,10 @@ namespace py.Tests
             Assert.All(new[] { "audiourl", "title", "anchor", "time", "musicname", "lrcurl" }, f => Assert.NotNull(work[f]));
             Assert.Equal("200", (await RequestApi.deleteWorks(new JObject { { "id", id } }))["code"].ToString());
             Assert.DoesNotContain((await RequestApi.getUserWorks_new(null))["data"], w => w["id"].ToString() == id);
+            // "Edit again" hands text and voice on even before the script page has subscribed.
+            Delegate_Text.Send = work["title"].ToString();
+            Delegate_Anchor.Send = new py.Models.Edit_Anchor(work["anchor"].ToString(), "");
+            Assert.Equal(work["anchor"].ToString(), Delegate_Anchor.Send.anchorId);
         }
 
         [Fact]

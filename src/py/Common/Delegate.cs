@@ -26,10 +26,9 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                // At least one handler must be subscribed before Send is assigned, because Get is
-                // invoked without a null check. All handlers run synchronously on the assigning
-                // thread.
-                Get(templateContent);
+                // With no handler subscribed the value is only stored. All handlers run
+                // synchronously on the assigning thread.
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -53,7 +52,7 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -80,7 +79,7 @@ namespace py.Common
                 templateContent = value;
                 // Assigning the same string again still raises Get, so each assignment counts as
                 // an event.
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -105,7 +104,7 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -129,7 +128,7 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -153,13 +152,13 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
 
     /// <summary>
-    /// Passes a free text value between pages. The subscribe-before-send rule applies here too.
+    /// Passes a free text value between pages.
     /// </summary>
     public class Delegate_Text
     {
@@ -174,13 +173,13 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
 
     /// <summary>
-    /// Passes a TransferData value between pages. The subscribe-before-send rule applies here too.
+    /// Passes a TransferData value between pages.
     /// </summary>
     public class Delegate_TransferData
     {
@@ -195,7 +194,7 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -220,7 +219,7 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }
@@ -241,7 +240,7 @@ namespace py.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
         }
     }

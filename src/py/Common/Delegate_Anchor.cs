@@ -13,14 +13,13 @@ namespace py.Common
         public static py.Models.Edit_Anchor Send
         {
             get { return edit_Anchor; }
-            // Subscribe to Get before assigning Send, because the setter calls Get directly with
-            // no subscriber check.
+            // With no handler subscribed the value is only stored.
             set
             {
                 edit_Anchor = value;
                 // The value is stored first, so a handler that reads Send gets the value just
                 // assigned.
-                Get(edit_Anchor);
+                Get?.Invoke(edit_Anchor);
             }
         }
     }

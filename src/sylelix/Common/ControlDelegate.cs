@@ -34,10 +34,8 @@ namespace sylelix.Common
             {
                 edit_Anchor = value;
                 // The field is set before Get runs, so a handler that reads Send sees the new
-                // value. Get is called without a null check, so at least one handler must be
-                // subscribed before any Send; otherwise the setter throws after it has stored the
-                // value.
-                Get(edit_Anchor);
+                // value. With no handler subscribed the value is only stored.
+                Get?.Invoke(edit_Anchor);
             }
             get
             {
@@ -62,7 +60,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -87,7 +85,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -112,7 +110,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -133,7 +131,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -158,7 +156,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -179,7 +177,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -200,7 +198,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -221,7 +219,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -242,7 +240,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {
@@ -263,7 +261,7 @@ namespace sylelix.Common
             set
             {
                 templateContent = value;
-                Get(templateContent);
+                Get?.Invoke(templateContent);
             }
             get
             {

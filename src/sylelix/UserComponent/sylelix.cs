@@ -230,8 +230,8 @@ namespace sylelix.UserComponent.ToolsComponent {
             _mainWindow.ShowLoading();
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.SmallTools(new Newtonsoft.Json.Linq.JObject {
                 { "channels", sd },
-                { "samplingRate", bt },
-                { "bitRate", cy },
+                { "samplingRate", cy },
+                { "bitRate", bt },
                 { "mp3url", SelectAudioUrl },
                 { "workType", 2 }
             });
@@ -319,8 +319,10 @@ namespace sylelix.UserComponent.ToolsComponent {
                 // The duration is read locally through NAudio, so FileUrl must be a path or URL
                 // that AudioFileReader can open. A file it can't read throws here, after the name
                 // has already been shown.
-                int milliseconds = (int)new NAudio.Wave.AudioFileReader(SelectAudioUrl).TotalTime.TotalMilliseconds;
-                TotalMilliseconds = milliseconds;
+                using (NAudio.Wave.AudioFileReader reader = new NAudio.Wave.AudioFileReader(SelectAudioUrl)) {
+                    int milliseconds = (int)reader.TotalTime.TotalMilliseconds;
+                    TotalMilliseconds = milliseconds;
+                }
             }
         }
 

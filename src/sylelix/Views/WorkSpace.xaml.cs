@@ -92,11 +92,12 @@ namespace sylelix.Views
 
         /// <summary>
         /// The event subscriptions live here rather than in the constructor. Loaded fires again
-        /// whenever the control is re-attached to the visual tree, and each firing adds another
-        /// copy of every handler below.
+        /// whenever the control is re-attached to the visual tree, so the handler takes itself off
+        /// at the first firing and the handlers below are added once.
         /// </summary>
         private async void WorkSpace_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= WorkSpace_Loaded;
             Delegate_DubbingAnchor.Get += (DubbingAnchorModel dubbingAnchorModel_) =>
             {
                 dubbingAnchorModel = dubbingAnchorModel_;
@@ -344,13 +345,6 @@ namespace sylelix.Views
                 Playing(null, null);
                 return;
             }
-            // With read-along turned off, the clip is synthesized but this method returns before
-            // playing it.
-            if (UserInfo.GetSettingString("ReadAloudSwitch") == "False")
-            {
-                return;
-            }
-
             // 清除之前的高亮显示
             tbk.TextEffects.Clear();
 
@@ -360,8 +354,8 @@ namespace sylelix.Views
             // 从选中位置开始查找选中文本
             int indexWord = tbk.Text.IndexOf(selectedText, searchStartIndex);
 
-            // 如果找到了选中文本
-            if (indexWord != -1)
+            // 如果找到了选中文本; with read-along turned off the clip plays without the highlight
+            if (indexWord != -1 && UserInfo.GetSettingString("ReadAloudSwitch") != "False")
             {
                 // 创建高亮显示
                 var highlightRange1 = new TextEffect();
@@ -646,8 +640,7 @@ namespace sylelix.Views
         }
         public void BackgroundMusic_Change(BackgroundMusicModel backgroundMusicModel_)
         {
-            // The label is set to a literal, not to the model's name.
-            backgroundMusicName.Text = "123";
+            backgroundMusicName.Text = backgroundMusicModel_.name;
             backgroundMusicModel = backgroundMusicModel_;
         }
 
