@@ -140,7 +140,7 @@ namespace py.Views {
                 return;
             }
             // Switches to the detail view before the audio is opened; if opening fails, the
-            // message is shown and the detail view stays visible with no timer created.
+            // message is shown and the page goes back to the list view.
             showWorks.Visibility = Visibility.Hidden;
             showEditWorks.Visibility = Visibility.Visible;
             try {
@@ -151,6 +151,7 @@ namespace py.Views {
                 _device.Init(_reader);
             } catch (Exception ex) {
                 MessageBox.Show(ex.ToString());
+                GoBack(null, null);
                 return;
             }
 
@@ -218,7 +219,7 @@ namespace py.Views {
         }
 
         public bool CheckAudioDevice() {
-            var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
+            using var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
 
             // Only active render endpoints count; capture devices do not make playback possible.
             if (enumerator.EnumerateAudioEndPoints(NAudio.CoreAudioApi.DataFlow.Render, NAudio.CoreAudioApi.DeviceState.Active).Count > 0) {
@@ -248,15 +249,14 @@ namespace py.Views {
         public void LoadLrc(string lrcstr) {
             var lrclist = lrcstr.Split('\n');
             for (int i = 0; i < lrclist.Length; i++) {
-                // Lines without a ':' are skipped, which drops blank lines and trailing
-                // carriage-return-only lines.
-                if (lrclist[i].Length > 0 && lrclist[i].IndexOf(":") != -1) {
+                // Only lines starting with a time tag such as "[01:23.45]" are read, so blank lines
+                // and header tags such as "[ti:Title]" are skipped.
+                if (System.Text.RegularExpressions.Regex.IsMatch(lrclist[i], @"^\[\d+:\d+(\.\d+)?\]")) {
 
                     //取得此句歌词出现的时间（以毫秒为单位返回）
                     var ts = GetTime(lrclist[i]);
                     // Takes only the text between the first and second ']'; a line carrying
-                    // several time tags keeps just its first tag's text, and a line with ':' but
-                    // no ']' throws here.
+                    // several time tags keeps just its first tag's text.
                     string text = lrclist[i].Split(']')[1];
 
                     TextBlock tb = new TextBlock();
@@ -273,14 +273,14 @@ namespace py.Views {
                     if (c_lrc_items.Children.Count > 0) {
                         tb.Margin = new Thickness(0, 10, 0, 0);
                     }
-                    // Dictionary key is the line's time in milliseconds, so two lyric lines with
-                    // the same timestamp throw on Add; keys are kept in file order, which LrcRoll
-                    // relies on when it takes the last earlier line.
-                    Lrcs.Add(ts.TotalMilliseconds, new LrcModel {
+                    // Dictionary key is the line's time in milliseconds, so of two lyric lines with
+                    // the same timestamp the later one is kept; keys are kept in file order, which
+                    // LrcRoll relies on when it takes the last earlier line.
+                    Lrcs[ts.TotalMilliseconds] = new LrcModel {
                         c_LrcTb = tb,
                         LrcText = text,
                         Time = ts.TotalMilliseconds
-                    });
+                    };
 
                     c_lrc_items.Children.Add(tb);
 
@@ -292,9 +292,10 @@ namespace py.Views {
         /// 实时操作lrc滚动
         /// </summary>
         public void LrcRoll(double nowtime) {
+            if (Lrcs.Count == 0) return;
             if (foucslrc == null) {
                 // First tick after loading only highlights the first line and returns without
-                // scrolling; First() throws if the lyric file produced no timed lines.
+                // scrolling.
                 foucslrc = Lrcs.Values.First();
                 foucslrc.c_LrcTb.Foreground = FoucsLrcColor;
                 return;
@@ -358,16 +359,16 @@ namespace py.Views {
         /// <param name="str"></param>
         /// <returns></returns>
         public TimeSpan GetTime(string str) {
-            // Expects a tag of the form "[mm:ss.xx" at the start of the line, so the line needs at
-            // least 9 characters. For "[01:23.45]" this reads "01:23.45" and gives 1 min 23 s and
-            // 45 ms; the fraction digits are taken as whole milliseconds, not hundredths.
-            string timestr = str.Substring(1, 8);
+            // Expects a tag of the form "[mm:ss]", "[mm:ss.xx]" or "[mm:ss.xxx]" at the start of the
+            // line. For "[01:23.45]" this reads "01:23.45" and gives 1 min 23 s and 450 ms; the
+            // fraction is read as a decimal fraction of a second, to the millisecond.
+            string timestr = str.Substring(1, str.IndexOf(']') - 1);
             var mins = Convert.ToInt32(timestr.Split(':')[0]); //分钟，10进制
             int secs = 0;//秒，10进制
             int ms = 0;//毫秒，10进制
             if (timestr.Split(':')[1].IndexOf(".") != -1) {
                 secs = Convert.ToInt32(timestr.Split(':')[1].Split('.')[0]);
-                ms = Convert.ToInt32(timestr.Split(':')[1].Split('.')[1]);
+                ms = Convert.ToInt32(timestr.Split(':')[1].Split('.')[1].PadRight(3, '0').Substring(0, 3));
             } else {
                 secs = Convert.ToInt32(timestr.Split(':')[1]);
             }
