@@ -71,22 +71,29 @@ namespace py.Views
             var op = new Microsoft.Win32.OpenFileDialog();
             op.Title = "培音-选择音乐";
             op.RestoreDirectory = true;
-            op.Multiselect = true;
+            op.Multiselect = false;
             op.Filter = "mp3文件|*.mp3";
-            // Only an explicit false returns here; with multiselect on, FileName holds just the
-            // first chosen file.
+            // Only an explicit false returns here; one file is chosen, as one music is used.
             bool? istrue = op.ShowDialog(); if (istrue == false) return;
 
             Close(null, null);
             var path = op.FileName;
             var musicName = path.Substring(path.LastIndexOf("\\") + 1);
-            // For "song.remix.mp3" the title is "song", as the name is cut at the first dot.
-            var title = musicName.Split('.')[0];
+            // For "song.remix.mp3" the title is "song.remix", as only the extension is dropped.
+            var title = System.IO.Path.GetFileNameWithoutExtension(musicName);
             DateTime dt = DateTime.Now;
             Uri uri = null;
-            // The object key combines the local date, the user id and only the current UTC second
-            // (0–59), so two uploads by one user on one day in the same second share a key.
-            await Task.Run(() => uri = AliyunOssUtil.upload("web2/music/" + dt.Year.ToString() + "/" + dt.Month.ToString() + "/" + dt.Day.ToString() + "/" + Common.APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second.ToString() + ".mp3", path));
+            // The object key combines the local date, the user id and a new GUID.
+            try
+            {
+                await Task.Run(() => uri = AliyunOssUtil.upload("web2/music/" + dt.Year.ToString() + "/" + dt.Month.ToString() + "/" + dt.Day.ToString() + "/" + Common.APP.UserId + Guid.NewGuid().ToString("N") + ".mp3", path));
+            }
+            catch (Exception)
+            {
+                // upload has already shown the error; its loading screen is closed here.
+                DialogUtil.CloseLoadingUploadDialog();
+                return;
+            }
             Common.Delegate_BackgroundMusic.Send = new BackgroundMusicModel("", title, uri.ToString());
         }
 
