@@ -258,8 +258,15 @@ namespace py.Views
                 speed = Convert.ToInt32(speechSpeed.Value).ToString(),
                 anchorModel = anchorModel
             });
-            await Synth();
+            Boolean isSuccess = await Synth();
             _mainWindow.CloseLoadingSynth();
+            // A line whose synthesis failed has no audio, so it is taken out again and the typed
+            // text is kept.
+            if (!isSuccess)
+            {
+                dialogueAnchors.RemoveAt(dialogueAnchors.Count - 1);
+                return;
+            }
             dialogueAnchorList.ItemsSource = dialogueAnchors;
             dialogueAnchorList.UpdateLayout();
             // The side switches after each add, so consecutive lines alternate between left and
@@ -454,7 +461,7 @@ namespace py.Views
         }
         public Boolean CheckAudioDevice()
         {
-            var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
+            using var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
             var list = enumerator.EnumerateAudioEndPoints(NAudio.CoreAudioApi.DataFlow.Render,
                 NAudio.CoreAudioApi.DeviceState.Active);
             // Only active output (render) devices count, so a machine with no speaker or

@@ -595,7 +595,7 @@ namespace py.Views
 
         public void BackgroundMusic_Change(BackgroundMusicModel backgroundMusicModel_)
         {
-            this.backgroundMusicName.Text = "123";
+            this.backgroundMusicName.Text = backgroundMusicModel_.name;
             this.backgroundMusicModel = backgroundMusicModel_;
         }
 
@@ -706,7 +706,7 @@ namespace py.Views
         {
             // Counts active output endpoints. With none, the user sees a hint and false is
             // returned before any request or loading state.
-            var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
+            using var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
             var devices = enumerator.EnumerateAudioEndPoints(NAudio.CoreAudioApi.DataFlow.Render, NAudio.CoreAudioApi.DeviceState.Active);
             if (devices.Count > 0)
             {
