@@ -99,13 +99,14 @@ namespace py.Views
                 }
             };
 
-            // The delegate subscriptions are made in Loaded, so they are registered only once the
-            // control is in the visual tree.
+            // The delegate subscriptions are made in the first Loaded, once the control is in the
+            // visual tree; Loaded fires again at each navigation back, so the handler takes itself off.
             this.Loaded += WorkSpace_Loaded;
         }
 
         private async void WorkSpace_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= WorkSpace_Loaded;
             //选择音色回传数据
             Delegate_DubbingAnchor.Get += (DubbingAnchorModel dubbingAnchorModel_) =>
             {
