@@ -52,14 +52,21 @@ namespace py.UserComponent
 
 
             // 解析视频地址
-            JObject result = await RequestApi.VideoParse(new JObject
+            JObject result = null;
+            try
             {
-                ["url"] = improtCopywritingOfLink_import.Text
-            });
+                result = await RequestApi.VideoParse(new JObject
+                {
+                    ["url"] = improtCopywritingOfLink_import.Text
+                });
+            }
+            catch (Exception)
+            {
+            }
 
             string url = "";
 
-            if (result.Property("code") != null)
+            if (result?.Property("code") != null)
             {
                 if (result["code"].ToString() == "200")
                 {
@@ -79,13 +86,21 @@ namespace py.UserComponent
                 return;
             }
 
-            string taskId = getTaskId(url);
-            if (taskId != null && taskId != "")
+            try
             {
-                DescribeTaskStatus(taskId, "1");
+                string taskId = getTaskId(url);
+                if (taskId != null && taskId != "")
+                {
+                    DescribeTaskStatus(taskId, "1");
+                }
+                else
+                {
+                    ChangeLoadingStatus_Copywriting("1", "0");
+                }
             }
-            else
+            catch (Exception)
             {
+                MessageBox.Show("解析失败");
                 ChangeLoadingStatus_Copywriting("1", "0");
             }
 
@@ -114,7 +129,7 @@ namespace py.UserComponent
             openVideo.Title = "培音-选择音视频文件";
             openVideo.RestoreDirectory = true;
             openVideo.Multiselect = true; // 启用多选
-            openVideo.Filter = "音视频文件|*.mp3;*.mp4;*.mav;*.acc;*.ops";
+            openVideo.Filter = "音视频文件|*.mp3;*.mp4;*.wav;*.aac;*.ops";
 
             bool? openResult = openVideo.ShowDialog();
             if (openResult.Value)
@@ -129,11 +144,19 @@ namespace py.UserComponent
 
                 DateTime currentDate = DateTime.Now;
 
-                Uri uri = AliyunOssUtil.upload("web2/music/" + currentDate.Year + "/" + currentDate.Month + "/" + currentDate.Day + "/" + Common.APP.UserId + (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds.ToString() + ".mp3", fileName);
+                try
+                {
+                    Uri uri = AliyunOssUtil.upload("web2/music/" + currentDate.Year + "/" + currentDate.Month + "/" + currentDate.Day + "/" + Common.APP.UserId + (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds.ToString() + ".mp3", fileName);
 
-                string taskId = getTaskId(uri.ToString());
+                    string taskId = getTaskId(uri.ToString());
 
-                DescribeTaskStatus(taskId, "2");
+                    DescribeTaskStatus(taskId, "2");
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("解析失败");
+                    ChangeLoadingStatus_Copywriting("2", "0");
+                }
 
             }
 
@@ -379,12 +402,12 @@ namespace py.UserComponent
             // 定义定时器的事件处理函数
             timer.Tick += (s, e) =>
             {
-                var json = AbstractModel.ToJsonString(client.DescribeTaskStatusSync(req));
-
-                JObject jsonMaterialData = (JObject)JsonConvert.DeserializeObject(json);
-
                 try
                 {
+                    var json = AbstractModel.ToJsonString(client.DescribeTaskStatusSync(req));
+
+                    JObject jsonMaterialData = (JObject)JsonConvert.DeserializeObject(json);
+
                     if (jsonMaterialData["Data"]["Status"].ToString() == "2")
                     {
                         string copyText = jsonMaterialData["Data"]["Result"].ToString();
@@ -439,6 +462,8 @@ namespace py.UserComponent
                 catch (Exception)
                 {
                     timer.Stop();
+                    MessageBox.Show("解析失败","");
+                    ChangeLoadingStatus_Copywriting(type, "0");
                     return;
                 }
 
