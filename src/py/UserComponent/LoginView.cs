@@ -150,6 +150,12 @@ namespace py.UserComponent
                 {"authunionid",unionid}
             };
             var thirdPartyRes = await Api.RequestApi.thirdPartyLogin2(inputs);
+            if (thirdPartyRes["status"].ToString() != "0")
+            {
+                _mainWindow.CloseLoadingLogin();
+                MessageBox.Show(thirdPartyRes["descinfo"].ToString());
+                return;
+            }
             Utils.UserInfo.UpdateSettingString("sid", thirdPartyRes["sid"].ToString());
             Utils.UserInfo.UpdateSettingString("userId", thirdPartyRes["userid"].ToString());
 
@@ -205,8 +211,15 @@ namespace py.UserComponent
                     {
                         {"telephone",phone }
                     };
-                    var sendAuthCodeRes = await Api.RequestApi.sendAuthCode(jarr);
-                    code = sendAuthCodeRes["authcode"].ToString();
+                    try
+                    {
+                        var sendAuthCodeRes = await Api.RequestApi.sendAuthCode(jarr);
+                        code = sendAuthCodeRes["authcode"].ToString();
+                    }
+                    catch (Exception)
+                    {
+                        Application.Current.Dispatcher.Invoke(() => MessageBox.Show("验证码发送失败，请稍后重试", ""));
+                    }
 
 
                 });

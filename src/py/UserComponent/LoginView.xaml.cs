@@ -132,6 +132,12 @@ namespace py.UserComponent
             param.Add("authpassword", openid);
             param.Add("authunionid", unionid);
             Newtonsoft.Json.Linq.JObject loginInfo = await Api.RequestApi.thirdPartyLogin2(param);
+            if (loginInfo["status"].ToString() != "0")
+            {
+                _mainWindow.CloseLoadingLogin();
+                MessageBox.Show(loginInfo["descinfo"].ToString());
+                return;
+            }
 
             Utils.UserInfo.UpdateSettingString("sid", loginInfo["sid"].ToString());
             Utils.UserInfo.UpdateSettingString("userImage", "https://cdn.example/dyapp/image/touxiang2.png");
@@ -190,8 +196,15 @@ namespace py.UserComponent
                     Newtonsoft.Json.Linq.JObject param = new Newtonsoft.Json.Linq.JObject();
                     param.Add("telephone", phone);
                     param.Add("signName", "示例科技");
-                    Newtonsoft.Json.Linq.JObject resultDatas = await Api.RequestApi.sendAuthCode(param);
-                    code = resultDatas["authcode"].ToString();
+                    try
+                    {
+                        Newtonsoft.Json.Linq.JObject resultDatas = await Api.RequestApi.sendAuthCode(param);
+                        code = resultDatas["authcode"].ToString();
+                    }
+                    catch (Exception)
+                    {
+                        System.Windows.Application.Current.Dispatcher.Invoke(() => MessageBox.Show("验证码发送失败，请稍后重试", ""));
+                    }
                 });
                 thread.Start();
 
