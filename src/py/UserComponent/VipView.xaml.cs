@@ -306,6 +306,8 @@ namespace py.UserComponent
 					if (endTime > nowTime)
 					{
 						ExistCoupon = "1"; //代金券存在
+						if (CharacterPackView.Visibility != Visibility.Visible)
+							ShowCoupon();
 						// Keeps only the integer part, e.g. "20.00" gives "20".
 						CouponPrice = (result["coupo"][0]["price"].ToString()).Split('.')[0];
 						couponTitle.Text = result["coupo"][0]["desc"].ToString();
@@ -448,10 +450,10 @@ namespace py.UserComponent
 				}
 
 			JObject param = new JObject();
-			// Applies the coupon only when the integer price is above 90 and the type is not "5".
-			// E.g. "128.00" with coupon "20" sends fee "108"; "68.00" is sent unchanged with its
-			// decimals.
-			if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && info.productType != "5") //VIP小于90，暂不支持代金券
+			// Applies the coupon only when the integer price is above 90 and the type is neither
+			// "4" (upgrade, whose button text shows no coupon) nor "5". E.g. "128.00" with coupon
+			// "20" sends fee "108"; "68.00" is sent unchanged with its decimals.
+			if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && info.productType != "4" && info.productType != "5") //VIP小于90，暂不支持代金券
 				param.Add("fee", (Convert.ToInt32(info.promotionPrice.Split('.')[0]) - Convert.ToInt32(CouponPrice.Split('.')[0])).ToString());
 			else
 				param.Add("fee", info.promotionPrice);
@@ -657,15 +659,15 @@ namespace py.UserComponent
 
 
 		/// <summary>
-		/// Hides the coupon from users who already have the tier of the visible tab: vipStatus for
-		/// the regular tab, isinsvip for any other.
+		/// Hides the coupon when none was loaded, and from users who already have the tier of the
+		/// visible tab: vipStatus for the regular tab, isinsvip for any other.
 		/// </summary>
 		public void ShowCoupon()
 		{
 			if (vipView.Visibility == Visibility.Visible)
 			{
 				string vipStatus = UserInfo.GetSettingString("vipStatus");
-				if (vipStatus.Equals("1"))
+				if (vipStatus.Equals("1") || ExistCoupon != "1")
 				{
 					coupon.Visibility = Visibility.Collapsed;
 				}
@@ -677,7 +679,7 @@ namespace py.UserComponent
 			else
 			{
 				string isInSvip = UserInfo.GetSettingString("isinsvip");
-				if (isInSvip.Equals("1"))
+				if (isInSvip.Equals("1") || ExistCoupon != "1")
 				{
 					coupon.Visibility = Visibility.Collapsed;
 				}
