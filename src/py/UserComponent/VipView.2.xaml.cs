@@ -250,6 +250,10 @@ namespace py.UserComponent
                     if (endDate > nowDate)
                     {
                         ExistCoupon = "1";
+                        if (CharacterPackView.Visibility != Visibility.Visible)
+                        {
+                            coupon.Visibility = Visibility.Visible;
+                        }
                         // Only the whole-yuan part is kept, e.g. "20.00" becomes "20", because the
                         // price logic elsewhere compares and subtracts integers.
                         CouponPrice = res["coupo"][0]["price"].ToString().Split('.')[0];
@@ -390,9 +394,10 @@ namespace py.UserComponent
             }
             JObject param = new JObject();
             // Items whose whole-yuan promotion price is above 90 get the coupon amount subtracted,
-            // except product type "5". Example: "128.00" with a coupon of "20" sends fee "108". At
-            // 90 or below the promotion price goes unchanged, decimals included.
-            if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && info.productType != "5")
+            // except product types "4" (upgrade, whose label shows no coupon) and "5". Example:
+            // "128.00" with a coupon of "20" sends fee "108". At 90 or below the promotion price
+            // goes unchanged, decimals included.
+            if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && info.productType != "4" && info.productType != "5")
             {
                 // CouponPrice stays "0" when no coupon is active, so the subtraction then leaves
                 // the price as it is.
@@ -470,16 +475,7 @@ namespace py.UserComponent
                     selectedVipCoupon.Visibility = Visibility.Visible;
                     selectedSvipCoupon.Visibility = Visibility.Collapsed;
                 }
-                else
-                {
-                    unSelectedCoupon.Visibility = Visibility.Visible;
-                    selectedVipCoupon.Visibility = Visibility.Collapsed;
-                    selectedSvipCoupon.Visibility = Visibility.Collapsed;
-                }
-                // This check runs after the regular-membership one and sets the images again, so
-                // on the regular tab its else branch hides the regular coupon image that was just
-                // shown.
-                if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && svipView.Visibility == Visibility.Visible)
+                else if (Convert.ToInt32(info.promotionPrice.Split('.')[0]) > 90 && svipView.Visibility == Visibility.Visible)
                 {
                     unSelectedCoupon.Visibility = Visibility.Collapsed;
                     selectedVipCoupon.Visibility = Visibility.Collapsed;
@@ -608,7 +604,7 @@ namespace py.UserComponent
             vipView.Visibility = Visibility.Visible;
             svipView.Visibility = Visibility.Collapsed;
             CharacterPackView.Visibility = Visibility.Collapsed;
-            coupon.Visibility = Visibility.Visible;
+            coupon.Visibility = ExistCoupon == "1" ? Visibility.Visible : Visibility.Collapsed;
 
             textDesc.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF9E3C"));
 
@@ -628,7 +624,7 @@ namespace py.UserComponent
             vipView.Visibility = Visibility.Collapsed;
             svipView.Visibility = Visibility.Visible;
             CharacterPackView.Visibility = Visibility.Collapsed;
-            coupon.Visibility = Visibility.Visible;
+            coupon.Visibility = ExistCoupon == "1" ? Visibility.Visible : Visibility.Collapsed;
 
             textDesc.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#AD2CFF"));
 
