@@ -79,10 +79,14 @@ namespace py.UserComponent
                 string updateNewName = Path.Combine(dir, "py_update.new");
                 string OldName = Path.Combine(dir, "py.exe");
                 string NewName = Path.Combine(dir, "py.old");
+                if (!File.Exists(updateNewName))
+                {
+                    throw new FileNotFoundException("py_update.new");
+                }
                 
                 _mainWindow.Close();
                 
-                File.Move(OldName, NewName);
+                File.Move(OldName, NewName, true);
                 File.Move(updateNewName, OldName);
                 Process.Start(OldName);
             }
