@@ -73,10 +73,7 @@ namespace py.UserComponent
 			// and URL are set only after it returns.
 			await Task.Run(() =>
 			{
-				// The key is the date path plus the user id and the current UTC second (0-59). Two
-				// uploads by the same user with the same extension, in the same second of any
-				// minute that day, get the same key.
-				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second.ToString() + "." + fileExt, filePath);
+				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
 			});
 			picture_1.Source = new BitmapImage(uri);
 			Picture_1 = uri.ToString();
@@ -100,7 +97,7 @@ namespace py.UserComponent
 			Uri uri = null;
 			await Task.Run(() =>
 			{
-				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second.ToString() + "." + fileExt, filePath);
+				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
 			});
 			picture_2.Source = new BitmapImage(uri);
 			Picture_2 = uri.ToString();
@@ -124,7 +121,7 @@ namespace py.UserComponent
 			Uri uri = null;
 			await Task.Run(() =>
 			{
-				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second.ToString() + "." + fileExt, filePath);
+				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
 			});
 			picture_3.Source = new BitmapImage(uri);
 			Picture_3 = uri.ToString();
