@@ -206,8 +206,8 @@ namespace py.UserComponent
 
                 string newvIntro = newVersionInfo.Split('|')[1];
 
-                int sysNewVInt = int.Parse(newVersion.Replace(".",""));
-                int sysOldVInt = int.Parse("1.2.2".Replace(".", ""));
+                Version sysNewVInt = new Version(newVersion);
+                Version sysOldVInt = new Version("1.2.2");
                 if (sysOldVInt < sysNewVInt )
                 {
                     _mainWindow.ShowUpdate_Mandatory();
