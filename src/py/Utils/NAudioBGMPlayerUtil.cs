@@ -24,8 +24,9 @@ namespace py.Utils
             if (player.PlaybackState != PlaybackState.Stopped)
             {
                 player?.Stop();
-                player?.Dispose();
             }
+            player?.Dispose();
+            reader?.Dispose();
             //如果想播放网络文件MediaFoundationReader就行还支持AAC
             reader = new MediaFoundationReader(url);
             player = new WaveOutEvent();
@@ -57,7 +58,7 @@ namespace py.Utils
         /// <param name="e"></param>
         private void OnPlaybackStopped(object sender, StoppedEventArgs e)
         {
-            if (_isPlaying)
+            if (_isPlaying && sender == player)
             {
                 Play(_url);
             }

@@ -27,8 +27,9 @@ namespace py.Utils
             if (player.PlaybackState != PlaybackState.Stopped)
             {
                 player?.Stop();
-                player?.Dispose();
             }
+            player?.Dispose();
+            reader?.Dispose();
             //如果想播放网络文件MediaFoundationReader就行还支持AAC
             reader = new MediaFoundationReader(url);
 
@@ -61,7 +62,7 @@ namespace py.Utils
         /// <param name="e"></param>
         private void OnPlaybackStopped(object sender, StoppedEventArgs e)
         {
-            if (_isPlaying)
+            if (_isPlaying && sender == player)
             {
                 Delegate_DialoguePlayStopped.Send = "0";
             }

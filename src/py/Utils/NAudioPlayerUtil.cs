@@ -27,10 +27,10 @@ namespace py.Utils
             if (player.PlaybackState != PlaybackState.Stopped)
             {
                 player?.Stop();
-                player?.Dispose();
-                _isSwitchPlayer = true;
                 Delegate_PlayStopped.Send = "1";
             }
+            player?.Dispose();
+            reader?.Dispose();
             //如果想播放网络文件MediaFoundationReader就行还支持AAC
             reader = new MediaFoundationReader(url);
 
@@ -65,7 +65,7 @@ namespace py.Utils
         private void OnPlaybackStopped(object sender, StoppedEventArgs e)
         {
             if (!_isSynth) return;
-            if (_isSwitchPlayer)
+            if (_isSwitchPlayer || sender != player)
             {
                 return;
             }
