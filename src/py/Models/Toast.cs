@@ -24,14 +24,14 @@ namespace py.Models
             new Thread(() => {
                 //睡眠线程
                 Thread.Sleep(time);
-                //判断父对象是否为容器对象
-                if (this.Parent is Panel)
-                {
-                    //容器对象调用元素集合调用移除自己的方法
-                    this.Dispatcher.BeginInvoke(new Action(() => {
+                this.Dispatcher.BeginInvoke(new Action(() => {
+                    //判断父对象是否为容器对象
+                    if (this.Parent is Panel)
+                    {
+                        //容器对象调用元素集合调用移除自己的方法
                         (this.Parent as Panel).Children.Remove(this);
-                    }), new object[0]);
-                }
+                    }
+                }), new object[0]);
             }) { IsBackground = true }.Start();
         }
     }
