@@ -30,6 +30,10 @@ namespace py.Utils
             }
             catch (Exception ex)
             {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    DialogUtil.CloseLoadingUploadDialog();
+                });
                 MessageBox.Show(ex.ToString());
                 throw;
             }

@@ -9,6 +9,9 @@ namespace py.Utils
 {
     internal class CreateEr
     {
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// 创建二维码
         /// </summary>
@@ -21,12 +24,15 @@ namespace py.Utils
             var qrCode = qrGenerator.CreateQrCode(url, QRCodeGenerator.ECCLevel.Q);
             QRCode code = new QRCode(qrCode);
             //绘制二维码图片
-            return Imaging.CreateBitmapSourceFromHBitmap(
-                bitmap: code.GetGraphic(pixelsPerModule: 100) //传入二维码二维数组
-                    .GetHbitmap(), //传入句柄
+            using var bitmap = code.GetGraphic(pixelsPerModule: 100); //传入二维码二维数组
+            IntPtr hBitmap = bitmap.GetHbitmap(); //传入句柄
+            ImageSource source = Imaging.CreateBitmapSourceFromHBitmap(
+                bitmap: hBitmap,
                 IntPtr.Zero, Int32Rect.Empty,
                 BitmapSizeOptions
                     .FromEmptyOptions()); //固定格式
+            DeleteObject(hBitmap);
+            return source;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace py.Utils
                 string fileName = uploadPath.Substring(uploadPath.LastIndexOf("\\") + 1);
                 DateTime time = System.DateTime.Now;
                 var yearPath = time.Year + "/" + time.Month + "/" + time.Day + "/" + APP.UserId;
-                var objectName = "web2/" + fileType + "/" + yearPath + "/" + DateTimeOffset.Now.ToUniversalTime().Second.ToString() + "." + Type;
+                var objectName = "web2/" + fileType + "/" + yearPath + "/" + Guid.NewGuid().ToString("N") + "." + Type;
                 var uri = AliyunOssUtil.upload(objectName, uploadPath);
                 parameter["FileName"] = fileName.Split('.')[0];
                 parameter["FileUrl"] = uri.ToString();
