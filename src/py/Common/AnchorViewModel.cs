@@ -360,13 +360,12 @@ namespace py.Common
                 return;
             }
             System.Collections.ObjectModel.Collection<py.Models.CollectionModel> collectionModels2 = ((JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(collection)).ToObject<System.Collections.ObjectModel.Collection<py.Models.CollectionModel>>();
-            // RemoveAt without stepping back skips the element that shifts into slot i, so two
-            // adjacent entries with the same name leave one behind.
             for (int i = 0; i < collectionModels2.Count; i++)
             {
                 if (collectionModels2[i].name == anchor.name)
                 {
                     collectionModels2.RemoveAt(i);
+                    i--;
                 }
             }
             // An empty list is stored as "", which the other methods treat as having no
