@@ -135,29 +135,38 @@ namespace py {
             if (File.Exists(filePath)) {
                 File.Delete(filePath);
             }
-            JObject grayControljson = await RequestApi.GrayControl();
-            if (grayControljson["status"].ToString().Equals("0")) {
-                // The anchor detail version is only stored here, for other parts of the program to
-                // read.
-                string LineAnchorDetailVersion = ((JObject)grayControljson)["AnchorDetailVersion"].ToString();
-                UserInfo.UpdateSettingString("LineAnchorDetailVersion", LineAnchorDetailVersion);
-            }
-            if (grayControljson["status"].ToString().Equals("0")) {
-                string versioncode = ((JObject)grayControljson)["newversioncode"].ToString();
-                // newversioncode has the form "version|flag". For example, "1.2.3|1" gives version
-                // 123, which is compared with 122 for the built-in "1.2.2". Any larger number
-                // shows the mandatory update overlay. The flag after '|' is split out but never
-                // read.
-                string versioncode_1 = versioncode.Split('|')[0];
-                string isMandatory = versioncode.Split('|')[1];
-                int version = int.Parse(versioncode_1.Replace(".", ""));
-                string caVersioncode = ("1.2.2").Replace(".", "");
-                if (int.Parse(caVersioncode) < version) {
-                    // This runs after the await and needs adornerLayer, which MainWindow_Loaded
-                    // assigns.
-                    ShowUpdate_Mandatory();
+            try {
+                JObject grayControljson = await RequestApi.GrayControl();
+                if (grayControljson["status"].ToString().Equals("0")) {
+                    // The anchor detail version is only stored here, for other parts of the program to
+                    // read.
+                    string LineAnchorDetailVersion = ((JObject)grayControljson)["AnchorDetailVersion"].ToString();
+                    UserInfo.UpdateSettingString("LineAnchorDetailVersion", LineAnchorDetailVersion);
                 }
-                UserInfo.UpdateSettingString("newversioncode", versioncode);
+                if (grayControljson["status"].ToString().Equals("0")) {
+                    string versioncode = ((JObject)grayControljson)["newversioncode"].ToString();
+                    // newversioncode has the form "version|flag". For example, "1.2.3|1" gives version
+                    // 1.2.3, which is compared part by part with the built-in "1.2.2". Any newer
+                    // version shows the mandatory update overlay. The flag after '|' is split out but
+                    // never read.
+                    string versioncode_1 = versioncode.Split('|')[0];
+                    string isMandatory = versioncode.Split('|')[1];
+                    Version version = new Version(versioncode_1);
+                    string caVersioncode = "1.2.2";
+                    if (new Version(caVersioncode) < version) {
+                        // This runs after the await and needs adornerLayer, which MainWindow_Loaded
+                        // assigns, so before Loaded it waits for it.
+                        if (this.IsLoaded) {
+                            ShowUpdate_Mandatory();
+                        } else {
+                            this.Loaded += (s, e) => ShowUpdate_Mandatory();
+                        }
+                    }
+                    UserInfo.UpdateSettingString("newversioncode", versioncode);
+                }
+            }
+            catch (Exception ex) {
+                HandyControl.Controls.Growl.Info("服务器请求失败", "");
             }
         }
 

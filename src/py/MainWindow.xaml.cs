@@ -130,34 +130,49 @@ namespace py
             {
                 File.Delete(filePath);
             }
-            // The reply is indexed without checks, so a missing "status" field or a failed request
-            // ends the method with an exception inside this async void.
-            JObject GrayControl = await RequestApi.GrayControl();
-            if (GrayControl["status"].ToString().Equals("0"))
+            // The reply is indexed without checks; a failed request or a reply missing a field or
+            // the separator is caught below.
+            try
             {
-                string txRecordKey = GrayControl["TxRecordKey"].ToString();
-                string txRecordID = GrayControl["TxRecordID"].ToString();
-                APP.TxRecordKey = txRecordKey;
-                APP.TxRecordID = txRecordID;
-
-                string LineAnchorDetailVersion = GrayControl["AnchorDetailVersion"].ToString();
-                UserInfo.UpdateSettingString("LineAnchorDetailVersion", LineAnchorDetailVersion);
-            }
-            if (GrayControl["status"].ToString().Equals("0"))
-            {
-                // newversioncode has the form "version|flag". Dots are removed before comparing,
-                // so "1.3.0|1" gives 130, which is greater than 126 for "1.2.6" and opens the
-                // mandatory-update overlay. The raw string is saved to settings either way.
-                string newversioncode = GrayControl["newversioncode"].ToString();
-                string version= newversioncode.Split('|')[0];
-                string mandatory = newversioncode.Split('|')[1];
-                int newVersion = int.Parse(version.Replace(".",""));
-                int currentVersion = int.Parse("1.2.6".Replace(".", ""));
-                if (currentVersion < newVersion)
+                JObject GrayControl = await RequestApi.GrayControl();
+                if (GrayControl["status"].ToString().Equals("0"))
                 {
-                    ShowUpdate_Mandatory();
+                    string txRecordKey = GrayControl["TxRecordKey"].ToString();
+                    string txRecordID = GrayControl["TxRecordID"].ToString();
+                    APP.TxRecordKey = txRecordKey;
+                    APP.TxRecordID = txRecordID;
+
+                    string LineAnchorDetailVersion = GrayControl["AnchorDetailVersion"].ToString();
+                    UserInfo.UpdateSettingString("LineAnchorDetailVersion", LineAnchorDetailVersion);
                 }
-                UserInfo.UpdateSettingString("newversioncode", newversioncode);
+                if (GrayControl["status"].ToString().Equals("0"))
+                {
+                    // newversioncode has the form "version|flag". The versions are compared part by
+                    // part, so "1.3.0|1" or "2.0|1" is newer than "1.2.6" and opens the
+                    // mandatory-update overlay. The raw string is saved to settings either way.
+                    string newversioncode = GrayControl["newversioncode"].ToString();
+                    string version= newversioncode.Split('|')[0];
+                    string mandatory = newversioncode.Split('|')[1];
+                    Version newVersion = new Version(version);
+                    Version currentVersion = new Version("1.2.6");
+                    if (currentVersion < newVersion)
+                    {
+                        // The overlay needs adornerLayer, which MainWindow_Loaded assigns.
+                        if (IsLoaded)
+                        {
+                            ShowUpdate_Mandatory();
+                        }
+                        else
+                        {
+                            Loaded += (s, e) => ShowUpdate_Mandatory();
+                        }
+                    }
+                    UserInfo.UpdateSettingString("newversioncode", newversioncode);
+                }
+            }
+            catch (Exception)
+            {
+                HandyControl.Controls.Growl.Info("服务器请求失败", "");
             }
         }
         /// <summary>

@@ -40,8 +40,7 @@ namespace py.Common
         }
         /// <summary>
         /// The method is async void, called from the constructor, so the constructor returns before
-        /// the online fetch completes. Exceptions here cannot be caught by the caller and go
-        /// straight to the dispatcher.
+        /// the online fetch completes. A failed fetch or fill is caught here and reported.
         /// </summary>
         private async void initBackgroundMusicDatas()
         {
@@ -84,7 +83,16 @@ namespace py.Common
                 // The catalog is fetched here only when no cached copy exists. After that, the
                 // cached settings are used on every later start, so the list is not fetched again
                 // from the service.
-                var BgmDatas = await RequestApi.queryOnlineMusicList(null);
+                JObject BgmDatas;
+                try
+                {
+                    BgmDatas = await RequestApi.queryOnlineMusicList(null);
+                }
+                catch (Exception)
+                {
+                    Growl.Info("服务器请求失败", "");
+                    return;
+                }
                 // The filling and saving are wrapped in one delegate so that all of it runs on the
                 // UI thread. The collections are bound to the view, and ObservableCollection
                 // raises its change events on the thread that adds to it.
@@ -201,12 +209,19 @@ namespace py.Common
                 ;
                 // Task.Run hops to the thread pool only to Invoke back onto the dispatcher.
                 // Awaiting it makes any exception from the fill come back here.
-                await Task.Run(() =>
+                try
                 {
-                    // Invoke blocks the pool thread until the delegate has finished on the UI
-                    // thread.
-                    System.Windows.Application.Current.Dispatcher.Invoke(action);
-                });
+                    await Task.Run(() =>
+                    {
+                        // Invoke blocks the pool thread until the delegate has finished on the UI
+                        // thread.
+                        System.Windows.Application.Current.Dispatcher.Invoke(action);
+                    });
+                }
+                catch (Exception)
+                {
+                    Growl.Info("服务器请求失败", "");
+                }
             }
             
         }

@@ -138,90 +138,97 @@ namespace py.Common
             {
                 // This is the first-run path. Nothing is cached yet, so the full list comes from
                 // the backend.
-                JObject templateDatas = await RequestApi.getTemplateDatas();
-                await Task.Run(() =>
+                try
                 {
-                    // The lists are ObservableCollections that may be bound to the UI, so they are
-                    // filled on the dispatcher thread.
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    JObject templateDatas = await RequestApi.getTemplateDatas();
+                    await Task.Run(() =>
                     {
-                        // Each item needs "typeid", "title" and "text". A missing key makes
-                        // ToString fail on a null token.
-                        foreach (JObject item in (JArray)templateDatas["items"])
+                        // The lists are ObservableCollections that may be bound to the UI, so they are
+                        // filled on the dispatcher thread.
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
-                            // Each typeid is compared as a string, so "01" or a number formatted
-                            // another way matches no list.
-                            string s = item["typeid"].ToString();
-                            if (s == "1")
+                            // Each item needs "typeid", "title" and "text". A missing key makes
+                            // ToString fail on a null token.
+                            foreach (JObject item in (JArray)templateDatas["items"])
                             {
-                                templateDatas1.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                // Each typeid is compared as a string, so "01" or a number formatted
+                                // another way matches no list.
+                                string s = item["typeid"].ToString();
+                                if (s == "1")
+                                {
+                                    templateDatas1.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "2")
+                                {
+                                    templateDatas2.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "3")
+                                {
+                                    templateDatas3.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "4")
+                                {
+                                    templateDatas4.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "5")
+                                {
+                                    templateDatas5.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "6")
+                                {
+                                    templateDatas6.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "7")
+                                {
+                                    templateDatas7.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "8")
+                                {
+                                    templateDatas8.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "9")
+                                {
+                                    templateDatas9.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "10")
+                                {
+                                    templateDatas10.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "11")
+                                {
+                                    templateDatas11.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "12")
+                                {
+                                    templateDatas12.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
+                                if (s == "13")
+                                {
+                                    templateDatas13.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
+                                }
                             }
-                            if (s == "2")
-                            {
-                                templateDatas2.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "3")
-                            {
-                                templateDatas3.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "4")
-                            {
-                                templateDatas4.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "5")
-                            {
-                                templateDatas5.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "6")
-                            {
-                                templateDatas6.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "7")
-                            {
-                                templateDatas7.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "8")
-                            {
-                                templateDatas8.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "9")
-                            {
-                                templateDatas9.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "10")
-                            {
-                                templateDatas10.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "11")
-                            {
-                                templateDatas11.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "12")
-                            {
-                                templateDatas12.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                            if (s == "13")
-                            {
-                                templateDatas13.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
-                            }
-                        }
-                        // All thirteen keys are written, including empty lists as "[]". This keeps
-                        // the key-1 check on the next start valid for the rest.
-                        UserInfo.UpdateSettingString("TemplateDatas1", JsonConvert.SerializeObject(templateDatas1));
-                        UserInfo.UpdateSettingString("TemplateDatas2", JsonConvert.SerializeObject(templateDatas2));
-                        UserInfo.UpdateSettingString("TemplateDatas3", JsonConvert.SerializeObject(templateDatas3));
-                        UserInfo.UpdateSettingString("TemplateDatas4", JsonConvert.SerializeObject(templateDatas4));
-                        UserInfo.UpdateSettingString("TemplateDatas5", JsonConvert.SerializeObject(templateDatas5));
-                        UserInfo.UpdateSettingString("TemplateDatas6", JsonConvert.SerializeObject(templateDatas6));
-                        UserInfo.UpdateSettingString("TemplateDatas7", JsonConvert.SerializeObject(templateDatas7));
-                        UserInfo.UpdateSettingString("TemplateDatas8", JsonConvert.SerializeObject(templateDatas8));
-                        UserInfo.UpdateSettingString("TemplateDatas9", JsonConvert.SerializeObject(templateDatas9));
-                        UserInfo.UpdateSettingString("TemplateDatas10", JsonConvert.SerializeObject(templateDatas10));
-                        UserInfo.UpdateSettingString("TemplateDatas11", JsonConvert.SerializeObject(templateDatas11));
-                        UserInfo.UpdateSettingString("TemplateDatas12", JsonConvert.SerializeObject(templateDatas12));
-                        UserInfo.UpdateSettingString("TemplateDatas13", JsonConvert.SerializeObject(templateDatas13));
-                    }));
-                });
+                            // All thirteen keys are written, including empty lists as "[]". This keeps
+                            // the key-1 check on the next start valid for the rest.
+                            UserInfo.UpdateSettingString("TemplateDatas1", JsonConvert.SerializeObject(templateDatas1));
+                            UserInfo.UpdateSettingString("TemplateDatas2", JsonConvert.SerializeObject(templateDatas2));
+                            UserInfo.UpdateSettingString("TemplateDatas3", JsonConvert.SerializeObject(templateDatas3));
+                            UserInfo.UpdateSettingString("TemplateDatas4", JsonConvert.SerializeObject(templateDatas4));
+                            UserInfo.UpdateSettingString("TemplateDatas5", JsonConvert.SerializeObject(templateDatas5));
+                            UserInfo.UpdateSettingString("TemplateDatas6", JsonConvert.SerializeObject(templateDatas6));
+                            UserInfo.UpdateSettingString("TemplateDatas7", JsonConvert.SerializeObject(templateDatas7));
+                            UserInfo.UpdateSettingString("TemplateDatas8", JsonConvert.SerializeObject(templateDatas8));
+                            UserInfo.UpdateSettingString("TemplateDatas9", JsonConvert.SerializeObject(templateDatas9));
+                            UserInfo.UpdateSettingString("TemplateDatas10", JsonConvert.SerializeObject(templateDatas10));
+                            UserInfo.UpdateSettingString("TemplateDatas11", JsonConvert.SerializeObject(templateDatas11));
+                            UserInfo.UpdateSettingString("TemplateDatas12", JsonConvert.SerializeObject(templateDatas12));
+                            UserInfo.UpdateSettingString("TemplateDatas13", JsonConvert.SerializeObject(templateDatas13));
+                        }));
+                    });
+                }
+                catch (Exception)
+                {
+                    HandyControl.Controls.Growl.Info("服务器请求失败", "");
+                }
             }
         }
 
