@@ -111,10 +111,17 @@ namespace py.Common
         {
 
             string LineAnchorDetailVersion = "";
-            // The server version is read only when status is "0". On any other status
-            // LineAnchorDetailVersion stays empty, which selects the bundled data below.
-            JObject grayControl = await RequestApi.GrayControl(null);
-            if (grayControl["status"].ToString().Equals("0"))
+            // The server version is read only when status is "0". On any other status, or when the
+            // request fails, LineAnchorDetailVersion stays empty, which selects the bundled data below.
+            JObject grayControl = null;
+            try
+            {
+                grayControl = await RequestApi.GrayControl(null);
+            }
+            catch (Exception)
+            {
+            }
+            if (grayControl?["status"]?.ToString() == "0")
             {
                 LineAnchorDetailVersion = grayControl["AnchorDetailVersion"].ToString();
                 UserInfo.UpdateSettingString("LineAnchorDetailVersion", LineAnchorDetailVersion);
