@@ -71,10 +71,18 @@ namespace py.UserComponent
 			Uri uri = null;
 			// The upload runs off the UI thread so the window stays responsive; the image source
 			// and URL are set only after it returns.
-			await Task.Run(() =>
+			try
 			{
-				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
-			});
+				await Task.Run(() =>
+				{
+					uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
+				});
+			}
+			catch (Exception)
+			{
+				// upload has already shown the error and closed its loading screen.
+				return;
+			}
 			picture_1.Source = new BitmapImage(uri);
 			Picture_1 = uri.ToString();
 		}
@@ -95,10 +103,18 @@ namespace py.UserComponent
 
 			DateTime dt = DateTime.Now;
 			Uri uri = null;
-			await Task.Run(() =>
+			try
 			{
-				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
-			});
+				await Task.Run(() =>
+				{
+					uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
+				});
+			}
+			catch (Exception)
+			{
+				// upload has already shown the error and closed its loading screen.
+				return;
+			}
 			picture_2.Source = new BitmapImage(uri);
 			Picture_2 = uri.ToString();
 		}
@@ -119,10 +135,18 @@ namespace py.UserComponent
 
 			DateTime dt = DateTime.Now;
 			Uri uri = null;
-			await Task.Run(() =>
+			try
 			{
-				uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
-			});
+				await Task.Run(() =>
+				{
+					uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + Guid.NewGuid().ToString("N") + "." + fileExt, filePath);
+				});
+			}
+			catch (Exception)
+			{
+				// upload has already shown the error and closed its loading screen.
+				return;
+			}
 			picture_3.Source = new BitmapImage(uri);
 			Picture_3 = uri.ToString();
 		}

@@ -90,8 +90,7 @@ namespace py.Views
             }
             catch (Exception)
             {
-                // upload has already shown the error; its loading screen is closed here.
-                DialogUtil.CloseLoadingUploadDialog();
+                // upload has already shown the error and closed its loading screen.
                 return;
             }
             Common.Delegate_BackgroundMusic.Send = new BackgroundMusicModel("", title, uri.ToString());
