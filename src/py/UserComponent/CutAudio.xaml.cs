@@ -179,6 +179,13 @@ namespace py.UserComponent
         private async void ClickAution(object sender,RoutedEventArgs e)
         {
             Playing(null,null);
+            if (AudioPlayer.Instance._isPlaying)
+            {
+                AudioPlayer.Instance.player.Stop();
+                playbtn.Content = "试听效果";
+                AudioPlayer.Instance._isPlaying = false;
+                return;
+            }
             if (!CheckReady()) return;
             _mainWindow.ShowLoading("");
             string time1 = startTime.Text;

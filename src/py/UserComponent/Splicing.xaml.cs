@@ -103,6 +103,13 @@ namespace py.UserComponent
         
         private async void ClickAution(object sender,RoutedEventArgs e)
         {
+            if (AudioPlayer.Instance._isPlaying)
+            {
+                AudioPlayer.Instance.player.Stop();
+                playbtn.Content = "试听效果";
+                AudioPlayer.Instance._isPlaying = false;
+                return;
+            }
             if (SelectAudioUrl == "")
             {
                 MessageBox.Show("请先选择第一个音频...");

@@ -62,6 +62,13 @@ namespace py.UserComponent.ToolsComponent
 
         private async void ClickAution(object sender, RoutedEventArgs e)
         {
+            if (AudioPlayer.Instance._isPlaying)
+            {
+                AudioPlayer.Instance.player.Stop();
+                playbtn.Content = "试听效果";
+                AudioPlayer.Instance._isPlaying = false;
+                return;
+            }
             if (SelectAudioUrl == "")
             {
                 MessageBox.Show("请先选择音频...");
@@ -92,8 +99,6 @@ namespace py.UserComponent.ToolsComponent
             _mainWindow.CloseLoading();
             if (result)
             {
-                // If a preview is already playing, PlayAudio stops it instead of starting the new
-                // file, so a second click also works as a stop button.
                 PlayAudio(newFolderPath);
             }
             else

@@ -55,6 +55,13 @@ namespace py.UserComponent.ToolsComponent
         private int sd =0;
         private async void ClickAution(object sender, RoutedEventArgs e)
         {
+            if (AudioPlayer.Instance._isPlaying)
+            {
+                AudioPlayer.Instance.player.Stop();
+                playbtn.Content = "试听效果";
+                AudioPlayer.Instance._isPlaying = false;
+                return;
+            }
             if (SelectAudioUrl == "")
             {
                 MessageBox.Show("请先选择音频...");
@@ -77,8 +84,6 @@ namespace py.UserComponent.ToolsComponent
             _mainWindow.CloseLoading();
             if (result)
             {
-                // PlayAudio stops a running preview rather than starting a new one, so clicking
-                // again while a preview plays stops playback.
                 PlayAudio(newFolderPath);
             }
             else

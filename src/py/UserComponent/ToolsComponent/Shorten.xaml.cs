@@ -93,6 +93,13 @@ namespace py.UserComponent.ToolsComponent
 
         private async void ClickAution(object sender, RoutedEventArgs e)
         {
+            if (AudioPlayer.Instance._isPlaying)
+            {
+                AudioPlayer.Instance.player.Stop();
+                playbtn.Content = "试听效果";
+                AudioPlayer.Instance._isPlaying = false;
+                return;
+            }
             if (SelectAudioUrl == "")
             {
                 MessageBox.Show("请先选择音频...");
@@ -114,8 +121,6 @@ namespace py.UserComponent.ToolsComponent
 
             if (result)
             {
-                // PlayAudio toggles on the shared flag, so if a preview is still playing when this
-                // runs, the new file is built but playback stops rather than restarting.
                 PlayAudio(newFolderPath);
             }
             else

@@ -78,6 +78,13 @@ namespace py.UserComponent.ToolsComponent
 
         private async void ClickAution(object sender, RoutedEventArgs e)
         {
+            if (AudioPlayer.Instance._isPlaying)
+            {
+                AudioPlayer.Instance.player.Stop();
+                playbtn.Content = "试听效果";
+                AudioPlayer.Instance._isPlaying = false;
+                return;
+            }
             if (SelectAudioUrl == "")
             {
                 MessageBox.Show("请先选择音频...");
@@ -99,8 +106,6 @@ namespace py.UserComponent.ToolsComponent
 
             if (result)
             {
-                // PlayAudio toggles on the shared flag, so a press while a preview plays rebuilds
-                // the file and then stops playback.
                 PlayAudio(newFolderPath);
             }
             else
