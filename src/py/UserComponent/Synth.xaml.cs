@@ -65,11 +65,8 @@ namespace py.UserComponent
 
                 try
                 {
-                    if (transferData_.text.Length > 8)
+                    if (transferData_.text.Replace("\r\n", "").Replace("\n", "").Replace("\r", "").Replace("\t", "").Length > 8)
                     {
-                        // The length is checked before the line breaks and tabs are stripped, so
-                        // the stripped text can be shorter than 8 and Substring then throws. The
-                        // catch below turns that into the default name.
                         worksName_.Text = transferData_.text.Replace("\r\n", "").Replace("\n", "").Replace("\r", "").Replace("\t", "").Substring(0, 8);
                     }
                     else
@@ -298,6 +295,10 @@ namespace py.UserComponent
             // audio opens, so the two do not play together.
             NAudioPlayerUtil.Instance.DisPose();
 
+            // The paused or finished preview is released before the new one opens.
+            dt?.Stop();
+            _device?.Dispose();
+            _reader?.Dispose();
             try
             {
                 _reader = new MediaFoundationReader(mixUrl);
@@ -334,16 +335,21 @@ namespace py.UserComponent
         private void Playing_(object sender, RoutedEventArgs e)
         {
             _device?.Pause();
+            dt?.Stop();
             ChangePlayStatus("-1");
         }
 
         // 播放结束重置状态
         private async void Device_OnPlaybackStopped_(object sender, StoppedEventArgs e)
         {
+            // A device that PrePlay_ released for a new preview reports its stop late; it is ignored.
+            if (sender != _device) return;
             // Runs on both natural end and explicit stop, and always returns the buttons to idle.
             ChangePlayStatus("-1");
 
-            _device?.Stop();
+            dt?.Stop();
+            _device?.Dispose();
+            _reader?.Dispose();
         }
         #endregion
 
@@ -386,6 +392,11 @@ namespace py.UserComponent
             jObject.Add("bgMusicLow", (true == bgMusicLow.IsChecked ? "1" : "0"));
 
             JObject result = await RequestApi.SynthUrlApi(new JObject() { { "advance", jObject }, { "musicUrl", backgroundMusicModel.url }, { "textUrl", transferData.intactUrl } });
+            if (result == null)
+            {
+                MessageBox.Show("添加背景音乐失败，请重试！");
+                return false;
+            }
 
             // A reply without a "code" key counts as success, and its "mixUrl" is then read
             // directly.
@@ -431,6 +442,12 @@ namespace py.UserComponent
             // Element 0 is always the lyrics URL. Element 1 exists only when the server also
             // returned subtitles.
             ArrayList arrayList = await GetLrc(mixUrl);
+            if (arrayList == null)
+            {
+                _mainWindow.CloseLoadingSave();
+                MessageBox.Show("生成字幕失败，请重试！");
+                return;
+            }
 
             JObject jObject = new JObject();
 
@@ -461,6 +478,12 @@ namespace py.UserComponent
                 {
                     srtUrl = "";
                 }
+            }
+            else
+            {
+                _mainWindow.CloseLoadingSave();
+                MessageBox.Show("上传作品失败，请重试！");
+                return;
             }
 
             //上传作品
@@ -525,6 +548,7 @@ namespace py.UserComponent
             // Lyrics are requested with fixed timing values (loop 1, 2 seconds before and after, 3
             // second interval), not with this panel's loop settings.
             JObject result = await RequestApi.GetLrc(new JObject() { { "text", transferData.text }, { "loopTime", 1 }, { "beforeTextTime", 2 }, { "afterTextTime", 2 }, { "audioUrl", url }, { "textInterval", 3 }, { "isSrt", transferData.isSrt } });
+            if (result == null) return null;
             ArrayList list = new ArrayList();
             list.Add(result["lrcUrl"].ToString());
             if (result.ContainsKey("srtUrl"))
@@ -574,8 +598,8 @@ namespace py.UserComponent
 
         private void sliderProgress_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            // Nothing is playing yet, so there is nothing to seek. The lock also stays set here.
-            if (_reader == null) return;
+            // Nothing is playing yet, so there is nothing to seek; the drag is over all the same.
+            if (_reader == null) { _sliderLock = false; return; }
             // Seek first and refresh the display, then unlock. Unlocking earlier would let a timer
             // tick draw the old position.
             _reader.CurrentTime = TimeSpan.FromMilliseconds(sliderProgress.Value);
