@@ -81,6 +81,9 @@ namespace py.UserComponent
                 return;
             }
             ChangePlayStatus("0");
+            dt?.Stop();
+            _device?.Dispose();
+            _reader?.Dispose();
             try
             {
                 _reader = new MediaFoundationReader(SelectAudioUrl);
@@ -159,8 +162,11 @@ namespace py.UserComponent
         //播放结束
         private async void Device_OnPlaybackStopped_(object sender, StoppedEventArgs e)
         {
+            if (sender != _device) return;
             ChangePlayStatus("-1");
-            _device?.Stop();
+            dt?.Stop();
+            _device?.Dispose();
+            _reader?.Dispose();
         }
 
         //截取并预览
@@ -191,8 +197,18 @@ namespace py.UserComponent
             ChangePlayStatus("-1");
             py.Utils.NAudioPlayerUtil.Instance.DisPose();
             _mainWindow.ShowLoading();
-            int Start = Convert.ToInt32(startTime.Text) * 1000;
-            int End = Convert.ToInt32(endTime.Text) * 1000;
+            int Start, End;
+            try
+            {
+                Start = Convert.ToInt32(startTime.Text) * 1000;
+                End = Convert.ToInt32(endTime.Text) * 1000;
+            }
+            catch (Exception)
+            {
+                _mainWindow.CloseLoading();
+                System.Windows.MessageBox.Show("请输入正确的开始和结束时间");
+                return;
+            }
             JObject result = await RequestApi.SmallTools(new JObject {{ "startTime",Start },{ "endTime", End },{ "mp3url",  SelectAudioUrl },{ "workType", 4 }});
             _mainWindow.CloseLoading();
             if (result != null)
@@ -241,7 +257,10 @@ namespace py.UserComponent
         private void sliderProgress_MouseUp(object sender, MouseButtonEventArgs e)
         {
             if (_reader == null)
+            {
+                _sliderLock = false;
                 return;
+            }
             _reader.CurrentTime = TimeSpan.FromMilliseconds(sliderProgress.Value);
             UpdateProgress();
             _sliderLock = false;

@@ -92,6 +92,9 @@ namespace py.UserComponent
                 AudioPlayer.Instance._isPlaying = false;
             }
             ChangePlayStatus("0");
+            dt?.Stop();
+            _device?.Dispose();
+            _reader?.Dispose();
             try
             {
                 _reader = new MediaFoundationReader(SelectAudioUrl);
@@ -172,8 +175,11 @@ namespace py.UserComponent
         
         private async void Device_OnPlaybackStopped_(object sender, StoppedEventArgs e)
         {
+            if (sender != _device) return;
             ChangePlayStatus("-1");
-            _device?.Stop();
+            dt?.Stop();
+            _device?.Dispose();
+            _reader?.Dispose();
         }
         
         private async void ClickAution(object sender,RoutedEventArgs e)
@@ -322,7 +328,7 @@ namespace py.UserComponent
         
         private void sliderProgress_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (_reader == null) return;
+            if (_reader == null) { _sliderLock = false; return; }
             _reader.CurrentTime = TimeSpan.FromMilliseconds(sliderProgress.Value);
             UpdateProgress();
             _sliderLock = false;

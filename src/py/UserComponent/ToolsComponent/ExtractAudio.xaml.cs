@@ -58,11 +58,21 @@ namespace py.UserComponent.ToolsComponent
                 SelectAudioUrl = openFileDialog.FileName;
                 OneAudio.Text = Path.GetFileName(openFileDialog.FileName);
                 // NAudio opens the video only to read its duration, truncated to whole
-                // milliseconds, and the reader is disposed straight afterwards.
-                using (AudioFileReader audioFile = new AudioFileReader(SelectAudioUrl))
+                // milliseconds, and the reader is disposed straight afterwards. A video whose
+                // audio it cannot read is not selected.
+                try
                 {
-                    int duration = (int)audioFile.TotalTime.TotalMilliseconds;
-                    TotalMilliseconds = duration;
+                    using (AudioFileReader audioFile = new AudioFileReader(SelectAudioUrl))
+                    {
+                        int duration = (int)audioFile.TotalTime.TotalMilliseconds;
+                        TotalMilliseconds = duration;
+                    }
+                }
+                catch (Exception)
+                {
+                    SelectAudioUrl = "";
+                    OneAudio.Text = "点击选择视频";
+                    MessageBox.Show("无法读取该视频的音频，请换一个视频");
                 }
             }
         }
