@@ -78,11 +78,10 @@ namespace py.UserComponent.ToolsComponent
 
         private async void ClickAution(object sender, RoutedEventArgs e)
         {
+            // A press while the preview plays only stops it, through PlayAudio's stop branch.
             if (AudioPlayer.Instance._isPlaying)
             {
-                AudioPlayer.Instance.player.Stop();
-                playbtn.Content = "试听效果";
-                AudioPlayer.Instance._isPlaying = false;
+                PlayAudio(null);
                 return;
             }
             if (SelectAudioUrl == "")
