@@ -134,10 +134,10 @@ namespace sylelix.Common
             // Only the first key decides: any non-empty value there is taken to mean all thirteen
             // keys were written together by the save step below. A null or empty value sends
             // control to the service request.
-            string aaa = UserInfo.GetSettingString("TemplateDatas1");
-            if (aaa != null && !aaa.Equals(""))
+            string templateDatasStr = UserInfo.GetSettingString("TemplateDatas1");
+            if (templateDatasStr != null && !templateDatasStr.Equals(""))
             {
-                // Each key is read again rather than reusing aaa; its value must be a JSON array,
+                // Each key is read again rather than reusing that string; its value must be a JSON array,
                 // which DeserializeObject returns as a JArray that ToObject turns into a new
                 // collection of TemplateModel.
                 JArray jarray1 = (JArray)JsonConvert.DeserializeObject(UserInfo.GetSettingString("TemplateDatas1"));
@@ -173,8 +173,7 @@ namespace sylelix.Common
             {
                 // The response must be a JObject with an "items" array whose entries each carry
                 // "typeid", "title" and "text".
-                var models = await RequestApi.getTemplateDatas();
-                JObject data = models;
+                JObject data = await RequestApi.getTemplateDatas();
                 // Task.Run moves to a pool thread that at once hands the whole block to the UI
                 // thread with a blocking Invoke. Every Add to the bound collections and every
                 // settings write therefore happens on the UI thread, and the await ends only after
@@ -189,60 +188,60 @@ namespace sylelix.Common
                            // TemplateModel("A","B") to templateDatas3. Since the values differ, at
                            // most one branch matches, and a typeid outside "1" to "13", such as
                            // "03" or "14", is dropped.
-                           foreach (JObject data_ in (JArray)data["items"])
+                           foreach (JObject item in (JArray)data["items"])
                            {
-                               string typeid = data_["typeid"].ToString();
+                               string typeid = item["typeid"].ToString();
                                if (typeid.Equals("1"))
                                {
-                                   this.templateDatas1.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas1.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("2"))
                                {
-                                   this.templateDatas2.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas2.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("3"))
                                {
-                                   this.templateDatas3.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas3.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("4"))
                                {
-                                   this.templateDatas4.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas4.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("5"))
                                {
-                                   this.templateDatas5.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas5.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("6"))
                                {
-                                   this.templateDatas6.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas6.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("7"))
                                {
-                                   this.templateDatas7.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas7.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("8"))
                                {
-                                   this.templateDatas8.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas8.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("9"))
                                {
-                                   this.templateDatas9.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas9.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("10"))
                                {
-                                   this.templateDatas10.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas10.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("11"))
                                {
-                                   this.templateDatas11.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas11.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("12"))
                                {
-                                   this.templateDatas12.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas12.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                                if (typeid.Equals("13"))
                                {
-                                   this.templateDatas13.Add(new TemplateModel(data_["title"].ToString(), data_["text"].ToString()));
+                                   this.templateDatas13.Add(new TemplateModel(item["title"].ToString(), item["text"].ToString()));
                                }
                            }
                            // All thirteen lists are saved even when empty. An empty list
