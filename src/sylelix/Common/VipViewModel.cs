@@ -32,8 +32,7 @@ namespace sylelix.Common
         /// </summary>
         private async void initCharacterPackDatas()
         {
-            var resultDatas = await RequestApi.queryTextPackage();
-            var jsonResult = resultDatas;
+            var jsonResult = await RequestApi.queryTextPackage();
             JArray array = (JArray)jsonResult["product"];
             bool isChecked = false;
             int index = 0;
@@ -53,17 +52,16 @@ namespace sylelix.Common
 
         private async void initVipDatas()
         {
-            var resultDatas = await RequestApi.queryProductInfo();
-            var jsonResult = resultDatas;
+            var jsonResult = await RequestApi.queryProductInfo();
             JArray array = (JArray)jsonResult["product"];
-            // Separate counters: i_ numbers type "2" entries and i__ numbers type "3" entries,
-            // both from 0. index_ numbers the SVipInfoModels_ copies from 1, while index stays 0,
+            // Separate counters: vipIndex numbers type "2" entries and svipIndex type "3" entries,
+            // both from 0. svipListIndex numbers the SVipInfoModels_ copies from 1; index stays 0,
             // which keeps position and id 0 for type "4".
-            int i_ = 0;
-            int i__ = 0;
+            int vipIndex = 0;
+            int svipIndex = 0;
             bool isChecked = false;
             int index = 0;
-            int index_ = 1;
+            int svipListIndex = 1;
             for (int i = array.Count - 1; i >= 0; i--)
             {
                 var product = (JObject)array[i];
@@ -71,23 +69,23 @@ namespace sylelix.Common
                 if (product["productType"].ToString().Equals("2"))
                 {
                     isChecked = false;
-                    if (i_ == 0)
+                    if (vipIndex == 0)
                     {
                         isChecked = true;
                     }
-                    VipInfoModels.Add(new VipInfoModel(i_++, product["title"].ToString(), product["productId"].ToString(), "原价" + product["price"].ToString(), product["promotionPrice"].ToString(), product["quantity"].ToString(), product["textsize"].ToString(), product["productType"].ToString(), isChecked));
+                    VipInfoModels.Add(new VipInfoModel(vipIndex++, product["title"].ToString(), product["productId"].ToString(), "原价" + product["price"].ToString(), product["promotionPrice"].ToString(), product["quantity"].ToString(), product["textsize"].ToString(), product["productType"].ToString(), isChecked));
                 }
                 else if (product["productType"].ToString().Equals("3"))
                 {
                     isChecked = false;
-                    if (i__ == 0)
+                    if (svipIndex == 0)
                     {
                         isChecked = true;
                     }
-                    SVipInfoModels.Add(new VipInfoModel(i__++, product["title"].ToString(), product["productId"].ToString(), "原价" + product["price"].ToString(), product["promotionPrice"].ToString(), product["quantity"].ToString(), product["textsize"].ToString(), product["productType"].ToString(), isChecked));
+                    SVipInfoModels.Add(new VipInfoModel(svipIndex++, product["title"].ToString(), product["productId"].ToString(), "原价" + product["price"].ToString(), product["promotionPrice"].ToString(), product["quantity"].ToString(), product["textsize"].ToString(), product["productType"].ToString(), isChecked));
                     // Type "3" products also go into SVipInfoModels_, where they are never
                     // checked.
-                    SVipInfoModels_.Add(new VipInfoModel(index_++, product["title"].ToString(), product["productId"].ToString(), "原价" + product["price"].ToString(), product["promotionPrice"].ToString(), product["quantity"].ToString(), product["textsize"].ToString(), product["productType"].ToString(), false));
+                    SVipInfoModels_.Add(new VipInfoModel(svipListIndex++, product["title"].ToString(), product["productId"].ToString(), "原价" + product["price"].ToString(), product["promotionPrice"].ToString(), product["quantity"].ToString(), product["textsize"].ToString(), product["productType"].ToString(), false));
                 }
                 else if (product["productType"].ToString().Equals("4"))
                 {
