@@ -50,8 +50,8 @@ namespace sylelix.UserComponent.ToolsComponent {
         /// A multiplier string, kept as text because it is sent as is. It starts at "1", matching
         /// the slider default.
         /// </summary>
-        private string AudioVolum = "1";
-        private string BgmVolum = "1";
+        private string AudioVolume = "1";
+        private string BgmVolume = "1";
 
         public AddBgm() {
             InitializeComponent();
@@ -66,7 +66,7 @@ namespace sylelix.UserComponent.ToolsComponent {
                 System.Windows.MessageBox.Show("请选择背景音乐...");
                 return;
             }
-            StratWork(1);
+            StartWork(1);
         }
 
         private void ClickExport(object sender, System.Windows.RoutedEventArgs e) {
@@ -78,7 +78,7 @@ namespace sylelix.UserComponent.ToolsComponent {
                 System.Windows.MessageBox.Show("请选择背景音乐...");
                 return;
             }
-            StratWork(2);
+            StartWork(2);
         }
 
         /// <summary>
@@ -86,15 +86,15 @@ namespace sylelix.UserComponent.ToolsComponent {
         /// request and closed after it returns. A null result leaves the previous AudioUrl in
         /// place.
         /// </summary>
-        private async void StratWork(int Type) {
+        private async void StartWork(int Type) {
             _mainWindow.ShowLoading();
             // The music length covers the pre-roll, the tail and the track together. For example,
             // Delay 3, Continuation 2 and TotalTime 10 give 15, sent as 15000 ms.
             int totalSeconds = Delay + Continuation + TotalTime;
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.SmallTools(new Newtonsoft.Json.Linq.JObject {
                 { "bgmurl", SelectAudioUrl2 },
-                { "volume", AudioVolum },
-                { "bgmVolume", BgmVolum },
+                { "volume", AudioVolume },
+                { "bgmVolume", BgmVolume },
                 { "musicSeconds", totalSeconds * 1000 },
                 { "beforeTextTime", Delay * 1000 },
                 { "mp3url", SelectAudioUrl },
@@ -161,14 +161,14 @@ namespace sylelix.UserComponent.ToolsComponent {
         private void PauseOriVoiumChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e) {
             // The slider snaps to whole ticks from 1 to 10, so the cast loses nothing. The volume
             // is sent as a multiplier string such as "3".
-            AudioVolum = ((int)audioSlider.Value).ToString();
-            oriText.Text = AudioVolum + "倍";
+            AudioVolume = ((int)audioSlider.Value).ToString();
+            oriText.Text = AudioVolume + "倍";
         }
 
         private void PauseBgmVoiumChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e) {
             // This is snapped to whole values from 1 to 10 in the same way as the voice volume.
-            BgmVolum = ((int)bgmSlider.Value).ToString();
-            bgmText.Text = BgmVolum + "倍";
+            BgmVolume = ((int)bgmSlider.Value).ToString();
+            bgmText.Text = BgmVolume + "倍";
         }
 
         private void DelayChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e) {
@@ -211,7 +211,7 @@ namespace sylelix.UserComponent.ToolsComponent {
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(1);
+            StartWork(1);
         }
 
         private void ClickExport(object sender, System.Windows.RoutedEventArgs e) {
@@ -219,14 +219,14 @@ namespace sylelix.UserComponent.ToolsComponent {
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(2);
+            StartWork(2);
         }
 
         /// <summary>
         /// Type 1 previews the result and any other value exports it. This uses the same loading
         /// and null handling as the other tools.
         /// </summary>
-        private async void StratWork(int Type) {
+        private async void StartWork(int Type) {
             _mainWindow.ShowLoading();
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.SmallTools(new Newtonsoft.Json.Linq.JObject {
                 { "channels", sd },
@@ -320,8 +320,7 @@ namespace sylelix.UserComponent.ToolsComponent {
                 // that AudioFileReader can open. A file it can't read throws here, after the name
                 // has already been shown.
                 using (NAudio.Wave.AudioFileReader reader = new NAudio.Wave.AudioFileReader(SelectAudioUrl)) {
-                    int milliseconds = (int)reader.TotalTime.TotalMilliseconds;
-                    TotalMilliseconds = milliseconds;
+                    TotalMilliseconds = (int)reader.TotalTime.TotalMilliseconds;
                 }
             }
         }
@@ -348,14 +347,14 @@ namespace sylelix.UserComponent.ToolsComponent {
     public partial class Format : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
         private MainWindow _mainWindow = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Cast<System.Windows.Window>(System.Windows.Application.Current.Windows), window => window is MainWindow) as MainWindow;
         private string SelectAudioUrl = "";
-        private string ForamtType = "aac";
+        private string FormatType = "aac";
         private string AudioUrl = "";
 
         public Format() {
             InitializeComponent();
             // The constructor keeps "aac" in step with the radio button that is checked by
             // default.
-            ForamtType = "aac";
+            FormatType = "aac";
         }
 
         private void ClickSelect(object sender, System.Windows.Input.MouseButtonEventArgs e) {
@@ -381,7 +380,7 @@ namespace sylelix.UserComponent.ToolsComponent {
             }
             _mainWindow.ShowLoading();
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.SmallTools(new Newtonsoft.Json.Linq.JObject {
-                { "audioType", ForamtType },
+                { "audioType", FormatType },
                 { "mp3url", SelectAudioUrl },
                 { "workType", 3 }
             });
@@ -390,28 +389,28 @@ namespace sylelix.UserComponent.ToolsComponent {
                 AudioUrl = result["mp3Url"].ToString();
                 // The chosen format also serves as the saved file's extension, so "flac" is saved
                 // as a .flac file.
-                sylelix.Utils.PyeTools.DownloadSave(AudioUrl, ForamtType, OneAudio.Text + "2");
+                sylelix.Utils.PyeTools.DownloadSave(AudioUrl, FormatType, OneAudio.Text + "2");
             }
         }
 
         private void ClickType1(object sender, System.Windows.RoutedEventArgs e) {
-            ForamtType = "aac";
+            FormatType = "aac";
         }
 
         private void ClickType2(object sender, System.Windows.RoutedEventArgs e) {
-            ForamtType = "mov";
+            FormatType = "mov";
         }
 
         private void ClickType3(object sender, System.Windows.RoutedEventArgs e) {
-            ForamtType = "wav";
+            FormatType = "wav";
         }
 
         private void ClickType4(object sender, System.Windows.RoutedEventArgs e) {
-            ForamtType = "flac";
+            FormatType = "flac";
         }
 
         private void ClickType5(object sender, System.Windows.RoutedEventArgs e) {
-            ForamtType = "m4a";
+            FormatType = "m4a";
         }
     }
     public partial class Loading : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
@@ -420,7 +419,7 @@ namespace sylelix.UserComponent.ToolsComponent {
         }
     }
     public partial class Md5 : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
-        private string SelectVidioUrl = "";
+        private string SelectVideoUrl = "";
         private MainWindow _mainWindow = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Cast<System.Windows.Window>(System.Windows.Application.Current.Windows), window => window is MainWindow) as MainWindow;
 
         public Md5() {
@@ -441,13 +440,13 @@ namespace sylelix.UserComponent.ToolsComponent {
             // This tool also works on mp4 video.
             System.Collections.Generic.Dictionary<string, string> file = sylelix.Utils.UpdateFile.UpdateSingleType("mp4");
             if (file["FileName"] != "FileNameIsNo") {
-                SelectVidioUrl = file["FileUrl"];
+                SelectVideoUrl = file["FileUrl"];
                 OneAudio.Text = file["FileName"];
             }
         }
 
         private async void ClickExport(object sender, System.Windows.RoutedEventArgs e) {
-            if (SelectVidioUrl == "") {
+            if (SelectVideoUrl == "") {
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
@@ -455,7 +454,7 @@ namespace sylelix.UserComponent.ToolsComponent {
             // The server returns the altered video under "resUrl", not "mp3Url" as the other tools
             // do.
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.Md5modify(new Newtonsoft.Json.Linq.JObject {
-                { "reqUrl", SelectVidioUrl }
+                { "reqUrl", SelectVideoUrl }
             });
             _mainWindow.CloseLoading();
             if (result != null) {
