@@ -377,7 +377,7 @@ namespace sylelix.Views
                 tbk.TextEffects.Add(highlightRange1);
             }
 
-            NAudioPlayerUtil.Instance.Play((string)splitData.urlArray[0], true);
+            NAudioPlayerUtil.Instance.Play(splitData.urlArray[0], true);
 
             ChangePlayStatus("1");
         }
@@ -468,10 +468,10 @@ namespace sylelix.Views
                     // both "=" and "秒" ends up in the pause colour.
                     if (polyphone != "False" && boldText.Contains("="))
                     {
-                        string color1 = UserInfo.GetSettingString("PolyphoneColor");
-                        if (color1 != null && color1 != "")
+                        string polyphoneColor = UserInfo.GetSettingString("PolyphoneColor");
+                        if (polyphoneColor != null && polyphoneColor != "")
                         {
-                            textEffect.Foreground = (SolidColorBrush)(new BrushConverter().ConvertFrom(color1));
+                            textEffect.Foreground = (SolidColorBrush)(new BrushConverter().ConvertFrom(polyphoneColor));
                         }
                         else
                         {
@@ -480,10 +480,10 @@ namespace sylelix.Views
                     }
                     if (selPause != "False" && boldText.Contains("秒"))
                     {
-                        string color2 = UserInfo.GetSettingString("PauseColor");
-                        if (color2 != null && color2 != "")
+                        string pauseColor = UserInfo.GetSettingString("PauseColor");
+                        if (pauseColor != null && pauseColor != "")
                         {
-                            textEffect.Foreground = (SolidColorBrush)(new BrushConverter().ConvertFrom(color2));
+                            textEffect.Foreground = (SolidColorBrush)(new BrushConverter().ConvertFrom(pauseColor));
                         }
                         else
                         {
@@ -524,7 +524,7 @@ namespace sylelix.Views
                 start = 0;
             }
             // 使用 IndexOf 函数查找子字符串的位置
-            int index_ = tbk.Text.IndexOf(highLightingText, start);
+            int matchIndex = tbk.Text.IndexOf(highLightingText, start);
 
 
             //主动滚动
@@ -536,8 +536,8 @@ namespace sylelix.Views
                 // holding the current position.
                 for (int i = 0; i < text.LineCount; i++)
                 {
-                    int lineCount = text.GetLineText(i).Length;
-                    startIndex = lineCount + startIndex;
+                    int lineLength = text.GetLineText(i).Length;
+                    startIndex = lineLength + startIndex;
                     if (startIndex > start)
                     { 
                         if (i >= 0 && i < text.LineCount)
@@ -555,7 +555,7 @@ namespace sylelix.Views
                 MessageBox.Show(ex.ToString());
             }
             // 如果找到了子字符串的位置
-            if (index_ != -1)
+            if (matchIndex != -1)
             {
                 // 创建高亮显示
                 var highlightRange1 = new TextEffect();
@@ -569,13 +569,13 @@ namespace sylelix.Views
                     highlightRange1.Foreground = Brushes.Blue;
                 }
                 highlightRange1.PositionCount = highLightingText.Length; // 字符数量
-                highlightRange1.PositionStart = index_; // 索引位置
+                highlightRange1.PositionStart = matchIndex; // 索引位置
 
                 // 将高亮显示添加到 TextBlock
                 tbk.TextEffects.Add(highlightRange1);
 
                 // 更新起始位置为匹配内容之后
-                start = index_ + highLightingText.Length;
+                start = matchIndex + highLightingText.Length;
             }
         }
 
@@ -711,11 +711,11 @@ namespace sylelix.Views
             _mainWindow.CloseLoadingSynth();
             // Emotion samples give their parent anchor's name, not the sample name. This matches
             // what the server was asked to synthesize.
-            string ancroid = isEmotionAnchor ? dubbingAnchorSampleModel.id : dubbingAnchorModel.id;
+            string anchorId = isEmotionAnchor ? dubbingAnchorSampleModel.id : dubbingAnchorModel.id;
             string anchorName_ = isEmotionAnchor ? dubbingAnchorSampleModel.anchorName : dubbingAnchorModel.name;
             // The speed is rounded to an integer string. The slider snaps to whole steps from -2
             // to 6.
-            Delegate_TransferData.Send = new TransferData(ancroid, anchorName_, Convert.ToInt32(speechSpeed.Value).ToString(), text.Text, splitData.intactUrl, isEmotionAnchor ? dubbingAnchorSampleModel.issrt : dubbingAnchorModel.issrt);
+            Delegate_TransferData.Send = new TransferData(anchorId, anchorName_, Convert.ToInt32(speechSpeed.Value).ToString(), text.Text, splitData.intactUrl, isEmotionAnchor ? dubbingAnchorSampleModel.issrt : dubbingAnchorModel.issrt);
             _mainWindow.ShowSynth();
         }
 
@@ -789,18 +789,18 @@ namespace sylelix.Views
             {
                 return new SplitDataModel(1, 1, 1, new string[] { text }, new string[1], "", backgroundMusicModel == null ? "" : backgroundMusicModel.url, "");
             }
-            JObject SplitTextJosn = await RequestApi.SplitText(new JObject()
+            JObject splitText = await RequestApi.SplitText(new JObject()
             {
             {"text",text},
             });
 
-            int totalFrames = (int)SplitTextJosn["totalFrames"];
+            int totalFrames = (int)splitText["totalFrames"];
             // Non-string entries drop out through the cast and OfType, so textArray can be shorter
             // than totalFrames.
-            string[] textArray = SplitTextJosn["serverUri"].Select(j => (string)j).OfType<string>().ToArray();
+            string[] textArray = splitText["serverUri"].Select(j => (string)j).OfType<string>().ToArray();
             // Sized from totalFrames, and filled in by Synth as each frame completes.
-            string[] urlArray = new string[(int)SplitTextJosn["totalFrames"]];
-            string taskId = SplitTextJosn["taskId"].ToString();
+            string[] urlArray = new string[(int)splitText["totalFrames"]];
+            string taskId = splitText["taskId"].ToString();
             return new SplitDataModel(1, 1, totalFrames, textArray, urlArray, taskId, backgroundMusicModel == null ? "" : backgroundMusicModel.url, "");
         }
 
@@ -838,7 +838,7 @@ namespace sylelix.Views
             }
 
             //播放音频
-            NAudioPlayerUtil.Instance.Play((string)splitData.urlArray[0], true);
+            NAudioPlayerUtil.Instance.Play(splitData.urlArray[0], true);
             Text_HighLighting(0, splitData.textArray[0]);
             if (splitData.bgmUrl != null && "" != splitData.bgmUrl)
             {
@@ -1056,28 +1056,28 @@ namespace sylelix.Views
             {
                 return;
             }
-            string anchorName = "";
-            string FilterText = FilterTextUtil.filterText(text.Text);
+            string auditionText = "";
+            string filteredText = FilterTextUtil.filterText(text.Text);
             // Takes up to 50 characters after filtering, so tags do not use up the limit.
-            if (FilterText.Length > 50)
+            if (filteredText.Length > 50)
             {
-                anchorName = FilterText.Substring(0, 50);
+                auditionText = filteredText.Substring(0, 50);
             }
             else
             {
-                anchorName = FilterText;
+                auditionText = filteredText;
             }
             ChangePlayStatus("0");
             // Background music is passed empty, so the bgm branch below never plays for this
             // preview.
-            splitData = new SplitDataModel(1, 1, 1, new string[] { anchorName }, new string[1], "", "", "");
+            splitData = new SplitDataModel(1, 1, 1, new string[] { auditionText }, new string[1], "", "", "");
             if (!await Synth())
             {
                 Playing(null, null);
                 return;
             }
             //播放音频
-            NAudioPlayerUtil.Instance.Play((string)splitData.urlArray[0], true);
+            NAudioPlayerUtil.Instance.Play(splitData.urlArray[0], true);
             if (splitData.bgmUrl != null && "" != splitData.bgmUrl)
             {
                 NAudioBgmPlayerUtil.Instance.Play(splitData.bgmUrl);
