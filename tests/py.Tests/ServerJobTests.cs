@@ -57,7 +57,7 @@ namespace py.Tests
         public async Task StartTakesTheServerTimeAndFindsNoForcedUpdate()
         {
             UserInfo.UpdateSettingString("time_diff", "100000");
-            Request.i = 0;
+            Request.requestCount = 0;
             JObject gray = await RequestApi.GrayControl();
             Assert.InRange(int.Parse(UserInfo.GetSettingString("time_diff")), -5, 5);
             Assert.Equal("0", gray["status"].ToString());

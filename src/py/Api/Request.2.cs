@@ -13,7 +13,7 @@ namespace py.Api
 {
     public class Request
     {
-        public static int i = 0;
+        public static int requestCount = 0;
 
         private ICallback _callback;
 
@@ -82,7 +82,7 @@ namespace py.Api
         {
             string timestamp = "0";
 
-            if (i == 0)
+            if (requestCount == 0)
             {
                 JObject timestampObj = await RequestApi.GetTimestamp(null);
                 int serverTimestamp = Convert.ToInt32(timestampObj["timestamp"].ToString());
@@ -103,7 +103,7 @@ namespace py.Api
             
             //组装请求主体
             JObject jsonData = Param.requestParam(cmd, param, timestamp);
-            i++;
+            requestCount++;
             //HttpClient请求前配置
             HttpClientHandler httpClientHandler = new HttpClientHandler
             {

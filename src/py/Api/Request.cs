@@ -15,7 +15,7 @@ namespace py.Api
     public class Request
     {
         ICallback _callback;
-        public static int i = 0;//设置时间的计数器
+        public static int requestCount = 0;//设置时间的计数器
         /**
          * requestSynth 合成的时候用的(因为要超长时间限制)
          */
@@ -56,14 +56,14 @@ namespace py.Api
             HttpResponseMessage response = await client.PostAsync(requestUrl, requestParam);
 
             string result = response.Content.ReadAsStringAsync().Result;
-            JObject aaa = JObject.Parse(result);
-            if (aaa.ContainsKey("code") && "200" != aaa["code"].ToString())
+            JObject responseObj = JObject.Parse(result);
+            if (responseObj.ContainsKey("code") && "200" != responseObj["code"].ToString())
             {
-                ShowRefusal(aaa);
+                ShowRefusal(responseObj);
                 return null;
             }
 
-            string responseCiphertext = aaa["data"].ToString();
+            string responseCiphertext = responseObj["data"].ToString();
             string responseData = AesUtil.Decrypt(responseCiphertext, "winp" + key + aeskey, "");
             Console.WriteLine("responseData---------------" + responseData);
             return JObject.Parse(responseData);
@@ -93,11 +93,11 @@ namespace py.Api
         {
             //做校准时间操作
             string time = "0";
-            if (i == 0)
+            if (requestCount == 0)
             {
                 //调用校准时间的接口
-                JObject dt = await RequestApi.GetTimestamp(null);
-                int time_line = Convert.ToInt32(dt["timestamp"].ToString());
+                JObject timestampObj = await RequestApi.GetTimestamp(null);
+                int time_line = Convert.ToInt32(timestampObj["timestamp"].ToString());
                 //获取电脑时间 
                 int time_now = (int)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
                 //获取差值
@@ -116,7 +116,7 @@ namespace py.Api
                 time = (time_now + time_diff).ToString();
             }
             JObject requestParamPlaintext = Param.requestParam(cmd, param, time);
-            i++;
+            requestCount++;
 
             var handler = new HttpClientHandler();
             handler.Proxy = null;
@@ -145,14 +145,14 @@ namespace py.Api
             var client = new HttpClient();
             string requestParamJsonString = JsonConvert.SerializeObject(requestParamPlaintext);
             string key = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
-            string aa = "my" + key + "wi";
-            string requestParamCiphertext = DesUtil.Encrypt(requestParamJsonString, aa);
+            string desKey = "my" + key + "wi";
+            string requestParamCiphertext = DesUtil.Encrypt(requestParamJsonString, desKey);
             var requestParam = new StringContent(requestParamCiphertext, Encoding.UTF8, "application/json");
             HttpResponseMessage response = await client.PostAsync(requestUrl, requestParam);
             string result = response.Content.ReadAsStringAsync().Result;
 
             string responseCiphertext = JObject.Parse(result)["data"].ToString();
-            string responseData = DesUtil.Decrypt(responseCiphertext, aa);
+            string responseData = DesUtil.Decrypt(responseCiphertext, desKey);
             JObject data = (JObject)JsonConvert.DeserializeObject(responseData);
             return data;
         }
