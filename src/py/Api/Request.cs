@@ -50,7 +50,7 @@ namespace py.Api
             {
                 aeskey = aeskey + machineId[i];
             }
-            string requestParamCiphertext = AesUtil.Encrypt(requestParamJsonString, "winp" + key + aeskey, "");
+            string requestParamCiphertext = AesUtil.Encrypt(requestParamJsonString, APP.WinKeyPreFix + key + aeskey, "");
             var requestParam = new StringContent(requestParamCiphertext, Encoding.UTF8, "application/json");
 
             HttpResponseMessage response = await client.PostAsync(requestUrl, requestParam);
@@ -64,7 +64,7 @@ namespace py.Api
             }
 
             string responseCiphertext = responseObj["data"].ToString();
-            string responseData = AesUtil.Decrypt(responseCiphertext, "winp" + key + aeskey, "");
+            string responseData = AesUtil.Decrypt(responseCiphertext, APP.WinKeyPreFix + key + aeskey, "");
             Console.WriteLine("responseData---------------" + responseData);
             return JObject.Parse(responseData);
         }
