@@ -15,7 +15,7 @@ namespace py.Utils
                 int market = Convert.ToInt32(UserInfo.GetSettingString("Market"));
                 if (isFirstLogin == "True")
                 {
-                    JObject jonj = new()
+                    JObject adEvent = new()
                     {
                         ["click_id"] = "",
                         ["eventType"] = "25",
@@ -24,7 +24,7 @@ namespace py.Utils
                     };
                     if (market == 6)
                     {
-                        await RequestApi.Advertisement(jonj);
+                        await RequestApi.Advertisement(adEvent);
                     }
                 }
             }
@@ -41,7 +41,7 @@ namespace py.Utils
                 string svipendtime = UserInfo.GetSettingString("svipendtime");
                 if (vipendtime_old != vipendtime || svipendtime_old != svipendtime)
                 {
-                    JObject jonj = new()
+                    JObject adEvent = new()
                     {
                         ["click_id"] = "",
                         ["eventType"] = "10",
@@ -52,7 +52,7 @@ namespace py.Utils
                     int market = Convert.ToInt32(UserInfo.GetSettingString("Market"));
                     if (market == 6)
                     {
-                        await RequestApi.Advertisement(jonj);
+                        await RequestApi.Advertisement(adEvent);
                     }
                 }
             }
@@ -65,7 +65,7 @@ namespace py.Utils
         {
             try
             {
-                JObject jonj = new()
+                JObject adEvent = new()
                 {
                     ["click_id"] = "",
                     ["eventType"] = "7",
@@ -75,7 +75,7 @@ namespace py.Utils
                 int market = Convert.ToInt32(UserInfo.GetSettingString("Market"));
                 if (market == 6)
                 {
-                    await RequestApi.Advertisement(jonj);
+                    await RequestApi.Advertisement(adEvent);
                 }
             }
             catch (Exception)

@@ -26,11 +26,11 @@ namespace py.Utils
         public static async Task<JObject> GetOpenid(string code)
         {
             //初始化HttpClient实例
-            HttpClient httpClient1 = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             string url = "https://api.weixin.qq.com/sns/oauth2/access_token?" + "appid=" + appid + "&secret=" + secret + "&code=" +
                                code + "&grant_type=authorization_code";
             //发送http的get请求
-            HttpResponseMessage result = await httpClient1.GetAsync(url);
+            HttpResponseMessage result = await httpClient.GetAsync(url);
             return JObject.Parse(result.Content.ReadAsStringAsync().Result);
         }
 
@@ -42,10 +42,10 @@ namespace py.Utils
         /// <returns></returns>
         public static async Task<string> getUserName(string openid, string access_token)
         {
-            HttpClient httpClient1 = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             string url = "https://api.weixin.qq.com/sns/userinfo?access_token=" + access_token + "&openid=" + openid;
             //发送http的get请求
-            HttpResponseMessage result = await httpClient1.GetAsync(url);
+            HttpResponseMessage result = await httpClient.GetAsync(url);
             return result.Content.ReadAsStringAsync().Result;
         }
 

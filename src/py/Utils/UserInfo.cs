@@ -34,8 +34,8 @@ namespace py.Utils
                 config.AppSettings.Settings.Remove(settingName);
             }
 
-            string valueName1 = DesUtil.Encrypt(valueName, "CHANGEME");
-            config.AppSettings.Settings.Add(settingName, valueName1);
+            string encryptedValue = DesUtil.Encrypt(valueName, "CHANGEME");
+            config.AppSettings.Settings.Add(settingName, encryptedValue);
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
         }
