@@ -89,16 +89,16 @@ namespace py.Common
 
         public AnchorViewModel()
         {
-            initAnchoDatas();
+            initAnchorDatas();
             AnchorDatasCommand = new RelayCommandBase();
-            AnchorDatasCommand.DoCanExcute = (o) => { return true; };
-            AnchorDatasCommand.DoExcute = new System.Action<object>(Anchor);
+            AnchorDatasCommand.DoCanExecute = (o) => { return true; };
+            AnchorDatasCommand.DoExecute = new System.Action<object>(Anchor);
             SearchAnchorDatasCommand = new RelayCommandBase();
-            SearchAnchorDatasCommand.DoCanExcute = (o) => { return true; };
-            SearchAnchorDatasCommand.DoExcute = new System.Action<object>(SearchAnchor);
+            SearchAnchorDatasCommand.DoCanExecute = (o) => { return true; };
+            SearchAnchorDatasCommand.DoExecute = new System.Action<object>(SearchAnchor);
             CollectionAnchorDatasCommand = new RelayCommandBase();
-            CollectionAnchorDatasCommand.DoCanExcute = (o) => { return true; };
-            CollectionAnchorDatasCommand.DoExcute = new System.Action<object>(CollectionAnchor); 
+            CollectionAnchorDatasCommand.DoCanExecute = (o) => { return true; };
+            CollectionAnchorDatasCommand.DoExecute = new System.Action<object>(CollectionAnchor); 
 
         }
 
@@ -107,7 +107,7 @@ namespace py.Common
         /// before it finishes and exceptions here are not observed by the caller. The placeholder
         /// categories stay on screen until the final Clear.
         /// </summary>
-        private async void initAnchoDatas()
+        private async void initAnchorDatas()
         {
 
             string LineAnchorDetailVersion = "";
@@ -207,9 +207,9 @@ namespace py.Common
             // as the presenter list.
             if (LineAnchorDetailVersion == "236" || LineAnchorDetailVersion == "" || LineAnchorDetailVersion == null)
             {
-                var json2 = CommonDate.AnchorTpyesDatas;
-                anchorTpyesObj = JsonConvert.DeserializeObject<JObject>(json2);
-                UserInfo.UpdateSettingString("anchorTpyes", json2);
+                var typesJson = CommonDate.AnchorTpyesDatas;
+                anchorTpyesObj = JsonConvert.DeserializeObject<JObject>(typesJson);
+                UserInfo.UpdateSettingString("anchorTpyes", typesJson);
             }
             else if (LocalAnchorDetailVersion != LineAnchorDetailVersion)
             {

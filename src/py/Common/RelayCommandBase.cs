@@ -16,18 +16,18 @@ namespace py.Common
 
         public bool CanExecute(object parameter)
         {
-            // If DoCanExcute is unset, the command reports that it cannot run, and bound controls
+            // If DoCanExecute is unset, the command reports that it cannot run, and bound controls
             // stay disabled.
-            return DoCanExcute != null ? DoCanExcute(parameter) : false;
+            return DoCanExecute != null ? DoCanExecute(parameter) : false;
         }
 
         public void Execute(object parameter)
         {
-            // Execute does nothing when DoExcute is unset.
-            DoExcute?.Invoke(parameter);
+            // Execute does nothing when DoExecute is unset.
+            DoExecute?.Invoke(parameter);
         }
 
-        public Action<object> DoExcute { get; set; }         //执行方法
-        public Func<object, bool> DoCanExcute { get; set; }  //能否执行
+        public Action<object> DoExecute { get; set; }         //执行方法
+        public Func<object, bool> DoCanExecute { get; set; }  //能否执行
     }
 }
