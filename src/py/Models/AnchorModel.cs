@@ -16,7 +16,7 @@ namespace py.Models
         public string icon { get; set; }
         public string issvip { get; set; }
         public string isEmotion { get; set; }
-        public string enotionName { get; set; }
+        public string emotionName { get; set; }
         public string degree { get; set; }
         public string style { get; set; }
         public AnchorModel(
@@ -25,7 +25,7 @@ namespace py.Models
             string icon,
             string issvip,
             string isEmotion = "0",
-            string enotionName = "",
+            string emotionName = "",
             string degree = "",
             string style = "") 
         {
@@ -34,7 +34,7 @@ namespace py.Models
             this.icon = icon;
             this.issvip = issvip;
             this.isEmotion = isEmotion;
-            this.enotionName = enotionName;
+            this.emotionName = emotionName;
             this.degree = degree;
             this.style = style;
         }
