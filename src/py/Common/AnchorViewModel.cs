@@ -340,9 +340,9 @@ namespace py.Common
                 UserInfo.UpdateSettingString("collection", Newtonsoft.Json.JsonConvert.SerializeObject(collectionModels));
                 return;
             }
-            System.Collections.ObjectModel.Collection<py.Models.CollectionModel> collectionModels2 = ((JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(collection)).ToObject<System.Collections.ObjectModel.Collection<py.Models.CollectionModel>>();
-            collectionModels2.Add(collectionModel);
-            UserInfo.UpdateSettingString("collection", Newtonsoft.Json.JsonConvert.SerializeObject(collectionModels2));
+            System.Collections.ObjectModel.Collection<py.Models.CollectionModel> storedModels = ((JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(collection)).ToObject<System.Collections.ObjectModel.Collection<py.Models.CollectionModel>>();
+            storedModels.Add(collectionModel);
+            UserInfo.UpdateSettingString("collection", Newtonsoft.Json.JsonConvert.SerializeObject(storedModels));
         }
 
         /// <summary>
@@ -366,24 +366,24 @@ namespace py.Common
             {
                 return;
             }
-            System.Collections.ObjectModel.Collection<py.Models.CollectionModel> collectionModels2 = ((JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(collection)).ToObject<System.Collections.ObjectModel.Collection<py.Models.CollectionModel>>();
-            for (int i = 0; i < collectionModels2.Count; i++)
+            System.Collections.ObjectModel.Collection<py.Models.CollectionModel> storedModels = ((JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(collection)).ToObject<System.Collections.ObjectModel.Collection<py.Models.CollectionModel>>();
+            for (int i = 0; i < storedModels.Count; i++)
             {
-                if (collectionModels2[i].name == anchor.name)
+                if (storedModels[i].name == anchor.name)
                 {
-                    collectionModels2.RemoveAt(i);
+                    storedModels.RemoveAt(i);
                     i--;
                 }
             }
             // An empty list is stored as "", which the other methods treat as having no
             // favourites.
-            if (collectionModels2.Count == 0)
+            if (storedModels.Count == 0)
             {
                 UserInfo.UpdateSettingString("collection", "");
             }
             else
             {
-                UserInfo.UpdateSettingString("collection", Newtonsoft.Json.JsonConvert.SerializeObject(collectionModels2));
+                UserInfo.UpdateSettingString("collection", Newtonsoft.Json.JsonConvert.SerializeObject(storedModels));
             }
 
             // Rebuilds the favourites view only while it is showing, passing a non-null argument
