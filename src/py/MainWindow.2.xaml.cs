@@ -276,7 +276,7 @@ namespace py {
         /// <summary>
         /// Checks Menu17, the works entry, and opens the works list view rather than its edit view.
         /// </summary>
-        public void checkedMenu_4() {
+        public void checkedMenu_17() {
             this.Menu17.IsChecked = true;
             this.frame.NavigationService.Navigate(this.works);
             this.works.SelecteWorks();

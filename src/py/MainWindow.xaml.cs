@@ -285,7 +285,7 @@ namespace py
         /// <summary>
         /// Opens My Works on the list view rather than the edit view, and reloads the list first.
         /// </summary>
-        public void checkedMenu_4()
+        public void checkedMenu_17()
         {
             works.GoBack(null, null);
             Menu17.IsChecked = true;

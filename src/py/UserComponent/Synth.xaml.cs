@@ -538,7 +538,7 @@ namespace py.UserComponent
             // the current view in place after the loading view closes.
             if ("200" == result["code"].ToString())
             {
-                _mainWindow.checkedMenu_4();
+                _mainWindow.checkedMenu_17();
 
             }
 
