@@ -587,8 +587,8 @@ namespace py {
         /// Writes the text back and re-runs the change handler, so colouring and counts match the
         /// replaced text.
         /// </summary>
-        public void RepalceAllPolyphonicWord(string t) {
-            this.workSpace.text.Text = t;
+        public void ReplaceAllPolyphonicWord(string text) {
+            this.workSpace.text.Text = text;
             this.workSpace.Text_TextChanged(null, null);
         }
 

@@ -660,9 +660,9 @@ namespace py
         /// Writes back the text with polyphonic words replaced and re-runs the editor's change
         /// handler so its display updates.
         /// </summary>
-        public void RepalceAllPolyphonicWord(string t)
+        public void ReplaceAllPolyphonicWord(string text)
         {
-            workSpace.text.Text = t;
+            workSpace.text.Text = text;
             workSpace.Text_TextChanged(null, null);
         }
         private void ShowUserInfo1(object sender, RoutedEventArgs e)

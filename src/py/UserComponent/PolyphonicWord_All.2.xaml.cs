@@ -86,7 +86,7 @@ namespace py.UserComponent
 
 			Text = r;
 
-			_mainWindow.RepalceAllPolyphonicWord(r);
+			_mainWindow.ReplaceAllPolyphonicWord(r);
 		}
 	}
 }

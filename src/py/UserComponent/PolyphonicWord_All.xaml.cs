@@ -85,7 +85,7 @@ namespace py.UserComponent
             // 文字未超字数限制
             else {
                 Text = lastText;  // 将多音字文字传过来
-                _mainWindow.RepalceAllPolyphonicWord(lastText);  // 设置现有文字
+                _mainWindow.ReplaceAllPolyphonicWord(lastText);  // 设置现有文字
             }
         }
 
