@@ -140,11 +140,11 @@ namespace py {
                 if (grayControljson["status"].ToString().Equals("0")) {
                     // The anchor detail version is only stored here, for other parts of the program to
                     // read.
-                    string LineAnchorDetailVersion = ((JObject)grayControljson)["AnchorDetailVersion"].ToString();
+                    string LineAnchorDetailVersion = grayControljson["AnchorDetailVersion"].ToString();
                     UserInfo.UpdateSettingString("LineAnchorDetailVersion", LineAnchorDetailVersion);
                 }
                 if (grayControljson["status"].ToString().Equals("0")) {
-                    string versioncode = ((JObject)grayControljson)["newversioncode"].ToString();
+                    string versioncode = grayControljson["newversioncode"].ToString();
                     // newversioncode has the form "version|flag". For example, "1.2.3|1" gives version
                     // 1.2.3, which is compared part by part with the built-in "1.2.2". Any newer
                     // version shows the mandatory update overlay. The flag after '|' is split out but
