@@ -380,7 +380,6 @@ namespace py
                 loginBtnShow.Content = "Collapsed";
                 loginBtnShow.Tag = "Visible";
                 userName.Content = UserInfo.GetSettingString("userid");
-                string isinsvip = UserInfo.GetSettingString("isinsvip");
                 // An SVIP user ("isinsvip" is "1") gets the "1" text-length limit in the editor;
                 // everyone else, including logged-out users, gets "0".
                 if ("1" == UserInfo.GetSettingString("isinsvip"))
@@ -750,47 +749,47 @@ namespace py
         /// </summary>
         private void FirstPageTools(object sender, MouseButtonEventArgs e)
         {
-            var t = (sender as FrameworkElement).DataContext as TemplateModel;
+            var tool = (sender as FrameworkElement).DataContext as TemplateModel;
             firstPage.Visibility = Visibility.Collapsed;
             SecondPage.Visibility = Visibility.Visible;
-            if (t.content == "音频剪辑")
+            if (tool.content == "音频剪辑")
             {
                 Menu4.IsChecked = true;
                 frame.NavigationService.Navigate(cutAudio);
             }
-            else if (t.content == "音频拼接")
+            else if (tool.content == "音频拼接")
             {
                 Menu5.IsChecked = true;
                 Splicing splicing = new Splicing();
                 frame.NavigationService.Navigate(splicing);
             }
-            else if (t.content == "背景音乐")
+            else if (tool.content == "背景音乐")
             {
                 Menu10.IsChecked = true;
                 frame.NavigationService.Navigate(new AddBgm());
             }
-            else if (t.content == "音频变速")
+            else if (tool.content == "音频变速")
             {
                 Menu12.IsChecked = true;
                 frame.NavigationService.Navigate(new Shorten());
             }
-            else if (t.content == "音量调整")
+            else if (tool.content == "音量调整")
             {
                 Menu7.IsChecked = true;
                 frame.NavigationService.Navigate(new Volume());
             }
-            else if (t.content == "音频修改")
+            else if (tool.content == "音频修改")
             {
                 Menu6.IsChecked = true;
                 frame.NavigationService.Navigate(new Extract());
             }
-            else if (t.content == "格式转换")
+            else if (tool.content == "格式转换")
             {
                 Menu9.IsChecked = true;
                 Format format = new Format();
                 frame.NavigationService.Navigate(format);
             }
-            else if (t.content == "音频提取")
+            else if (tool.content == "音频提取")
             {
                 Menu11.IsChecked = true;
                 ExtractAudio extractAudio = new ExtractAudio();
