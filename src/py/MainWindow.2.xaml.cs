@@ -251,7 +251,7 @@ namespace py {
                 case "17":
                     this.frame.NavigationService.Navigate(this.works);
                     // Reloads the works list each time the page is shown.
-                    this.works.SelecteWorks();
+                    this.works.SelectWorks();
                     break;
 
                 default:
@@ -279,7 +279,7 @@ namespace py {
         public void checkedMenu_17() {
             this.Menu17.IsChecked = true;
             this.frame.NavigationService.Navigate(this.works);
-            this.works.SelecteWorks();
+            this.works.SelectWorks();
             this.works.showEditWorks.Visibility = Visibility.Hidden;
             this.works.showWorks.Visibility = Visibility.Visible;
         }

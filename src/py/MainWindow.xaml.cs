@@ -262,7 +262,7 @@ namespace py
                 // My-works page is cached and reloads its list on every visit.
                 case "17":
                     frame.NavigationService.Navigate(works);
-                    works.SelecteWorks();
+                    works.SelectWorks();
                     break;
                 default:
                     break;
@@ -290,7 +290,7 @@ namespace py
             works.GoBack(null, null);
             Menu17.IsChecked = true;
             frame.NavigationService.Navigate(works);
-            works.SelecteWorks();
+            works.SelectWorks();
             works.showEditWorks.Visibility = Visibility.Collapsed;
             works.showWorks.Visibility = Visibility.Visible;
         }

@@ -96,7 +96,7 @@ namespace py.Views {
         }
 
         private void Works_Loaded(object sender, RoutedEventArgs e) {
-            SelecteWorks();
+            SelectWorks();
             // Subscribes on every Loaded event, so each reload of the control adds another
             // handler; stopping playback repeatedly is harmless, but the handler count grows.
             Delegate_WorksPlayStopped.Get += s => { mediaElement_MediaEnded(null, null); };
@@ -383,7 +383,7 @@ namespace py.Views {
         /// <param name="e"></param>
         private void PreDeleteWorks(object sender, MouseButtonEventArgs e) {
             WorksModel worksModel = (sender as FrameworkElement).DataContext as WorksModel;
-            // Only works marked "new" can be deleted; every row built by SelecteWorks is marked
+            // Only works marked "new" can be deleted; every row built by SelectWorks is marked
             // "new".
             if (worksModel.newOrOld != "new") {
                 MessageBox.Show("更新后老作品不支持删除！");
@@ -410,7 +410,7 @@ namespace py.Views {
 
             // On success the list is fetched again instead of removing the row locally.
             if ("200" == response["code"].ToString()) {
-                SelecteWorks();
+                SelectWorks();
             }
         }
         private void worksStatus(bool status)
@@ -428,7 +428,7 @@ namespace py.Views {
         /// <summary>
         /// 查询作品
         /// </summary>
-        public async void SelecteWorks() {
+        public async void SelectWorks() {
             ObservableCollection<WorksModel> worksLists = new ObservableCollection<WorksModel>();
             var userid = UserInfo.GetSettingString("userid");
             // With no signed-in user, the empty-list message is shown and no request is made.
