@@ -20,7 +20,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using System.Linq;
 using System.Timers;
 using System.Windows.Shapes;
 using Line = System.Windows.Shapes.Line;
@@ -39,7 +38,7 @@ namespace py.Views {
     /// Works.xaml 的交互逻辑
     /// </summary>
     public partial class Works : UserControl {
-        public LrcModel foucslrc { get; set; }
+        public LrcModel focusLrc { get; set; }
 
         private MainWindow _mainWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(window => window is MainWindow) as MainWindow;
 
@@ -67,17 +66,17 @@ namespace py.Views {
         /// <summary>
         /// 高亮歌词索引
         /// </summary>
-        public int FoucsLrcLocation { get; set; } = -1;
+        public int FocusLrcLocation { get; set; } = -1;
 
         /// <summary>
         /// 普通歌词颜色
         /// </summary>
-        public SolidColorBrush NoramlLrcColor = new SolidColorBrush(Colors.Black);
+        public SolidColorBrush NormalLrcColor = new SolidColorBrush(Colors.Black);
 
         /// <summary>
         /// 选中歌词颜色
         /// </summary>
-        public SolidColorBrush FoucsLrcColor = new SolidColorBrush(Colors.DeepSkyBlue);
+        public SolidColorBrush FocusLrcColor = new SolidColorBrush(Colors.DeepSkyBlue);
 
         private DispatcherTimer dt;
 
@@ -180,8 +179,8 @@ namespace py.Views {
             LrcRoll(ts.TotalMilliseconds);
         }
 
-        private void Play(bool s) {
-            if (s) {
+        private void Play(bool playing) {
+            if (playing) {
                 pbtn.Visibility = Visibility.Hidden;
                 sbtn.Visibility = Visibility.Visible;
             } else {
@@ -293,11 +292,11 @@ namespace py.Views {
         /// </summary>
         public void LrcRoll(double nowtime) {
             if (Lrcs.Count == 0) return;
-            if (foucslrc == null) {
+            if (focusLrc == null) {
                 // First tick after loading only highlights the first line and returns without
                 // scrolling.
-                foucslrc = Lrcs.Values.First();
-                foucslrc.c_LrcTb.Foreground = FoucsLrcColor;
+                focusLrc = Lrcs.Values.First();
+                focusLrc.c_LrcTb.Foreground = FocusLrcColor;
                 return;
             } else {
                 // Selects every line whose start time has passed; with lines in ascending file
@@ -310,10 +309,10 @@ namespace py.Views {
                 if (smallers.Count() > 0) {
                     var thelrc = smallers.Last().Value;
 
-                    foucslrc.c_LrcTb.Foreground = NoramlLrcColor;  //恢复上一句颜色
+                    focusLrc.c_LrcTb.Foreground = NormalLrcColor;  //恢复上一句颜色
 
-                    foucslrc = thelrc;
-                    foucslrc.c_LrcTb.Foreground = FoucsLrcColor;//高亮
+                    focusLrc = thelrc;
+                    focusLrc.c_LrcTb.Foreground = FocusLrcColor;//高亮
 
                     ResetLrcviewScroll();           //执行Lrc滚动
                 }
@@ -346,7 +345,7 @@ namespace py.Views {
         /// LRC滚动到当前值
         /// </summary>
         public void ResetLrcviewScroll() {
-            Point relativePoint = foucslrc.c_LrcTb.TransformToVisual(c_lrc_items).Transform(new Point(0, 0));
+            Point relativePoint = focusLrc.c_LrcTb.TransformToVisual(c_lrc_items).Transform(new Point(0, 0));
             // Centres the highlighted line: a line 300 px down in a 200 px tall viewer scrolls to
             // 300 - 100 + 10 = 210.
             var offsetT = relativePoint.Y - c_scrollviewer.ActualHeight / 2 + 10;
@@ -430,7 +429,6 @@ namespace py.Views {
         /// </summary>
         public async void SelectWorks() {
             ObservableCollection<WorksModel> worksLists = new ObservableCollection<WorksModel>();
-            var userid = UserInfo.GetSettingString("userid");
             // With no signed-in user, the empty-list message is shown and no request is made.
             if (UserInfo.GetSettingString("userid") == "" || UserInfo.GetSettingString("userid") == null) {
                 worksStatus(false);
@@ -567,11 +565,11 @@ namespace py.Views {
             data.Add("imageUrl", " ");
             data.Add("musicUrl", preSaveWorksUrl);
             _mainWindow.ShowLoadingMP4();
-            JObject mp4List = await RequestApi.GenerateMp4(data);
+            JObject mp4Result = await RequestApi.GenerateMp4(data);
             _mainWindow.CloseLoadingMP4();
             // A null reply is treated as an expired work.
-            if (mp4List != null) {
-                PyeTools.DownloadSave(mp4List["mp4Url"].ToString(), "mp4", preSaveWorksName);
+            if (mp4Result != null) {
+                PyeTools.DownloadSave(mp4Result["mp4Url"].ToString(), "mp4", preSaveWorksName);
             } else {
                 MessageBox.Show("作品已过期，请重新合成！");
             }
