@@ -153,23 +153,23 @@ namespace py.Views
                 _mainWindow.checkedMenu_1();
                 Text_TextChanged(null, null);
             };
-            Delegate_Anchor.Get += (Edit_Anchor Edit_Anchor) =>
+            Delegate_Anchor.Get += (Edit_Anchor editAnchor) =>
             {
                 // A voice is given by id plus name. It is looked up in the voice list cached as
                 // JSON under the AnchorDataList setting, and a blank id or name makes this handler
                 // do nothing.
-                string anchorId = Edit_Anchor.anchorId;
-                string anchorName_ = Edit_Anchor.anchorName;
+                string anchorId = editAnchor.anchorId;
+                string anchorName_ = editAnchor.anchorName;
                 if (anchorId == null || "" == anchorId || anchorName_ == null || "" == anchorName_)
                 {
                     return;
                 }
-                ObservableCollection<DubbingAnchorModel> DubbingAnchore_all = new ObservableCollection<DubbingAnchorModel>();
+                ObservableCollection<DubbingAnchorModel> anchors = new ObservableCollection<DubbingAnchorModel>();
                 try
                 {
-                    string AnchorDataList = UserInfo.GetSettingString("AnchorDataList");
-                    JArray AnchorDataList_JObject = (JArray)JsonConvert.DeserializeObject(AnchorDataList);
-                    DubbingAnchore_all = AnchorDataList_JObject.ToObject<ObservableCollection<DubbingAnchorModel>>();
+                    string anchorJson = UserInfo.GetSettingString("AnchorDataList");
+                    JArray anchorArray = (JArray)JsonConvert.DeserializeObject(anchorJson);
+                    anchors = anchorArray.ToObject<ObservableCollection<DubbingAnchorModel>>();
                 }
                 catch (Exception ex)
                 {
@@ -179,7 +179,7 @@ namespace py.Views
                 }
                 // A voice counts as a match only if both id and name are equal; the first match
                 // wins.
-                DubbingAnchorModel dubbingAnchor = DubbingAnchore_all.FirstOrDefault(anchor => anchor.id == anchorId && anchor.name == anchorName_);
+                DubbingAnchorModel dubbingAnchor = anchors.FirstOrDefault(anchor => anchor.id == anchorId && anchor.name == anchorName_);
                 if (dubbingAnchor == null)
                 {
                     return;
@@ -249,19 +249,19 @@ namespace py.Views
             {
                 // Gets every reading of the selected character. With null or a single reading
                 // nothing happens, because there is nothing to choose.
-                ArrayList Pinyin = PinyinUtil.GetPinYinArray(selectedText);
-                if (Pinyin == null)
+                ArrayList pinyins = PinyinUtil.GetPinYinArray(selectedText);
+                if (pinyins == null)
                 {
                     return;
                 }
-                if (Pinyin.Count > 1)
+                if (pinyins.Count > 1)
                 {
-                    this.PYItems.ItemsSource = Pinyin;
+                    this.PYItems.ItemsSource = pinyins;
                     // The popup grows 35 pixels for each reading button (button height 30 plus
                     // margin 5). Two readings give a popup of 105+70=175 and a border of
                     // 95+70=165.
-                    this.PinYinPopup.Height = 105 + Pinyin.Count * 35;
-                    this.PinYinBorder.Height = 95 + Pinyin.Count * 35;
+                    this.PinYinPopup.Height = 105 + pinyins.Count * 35;
+                    this.PinYinBorder.Height = 95 + pinyins.Count * 35;
                     this.PinYinText.Text = "‘" + selectedText + "’";
                     this.PinYinPopup.IsOpen = true;
                 }
@@ -275,10 +275,10 @@ namespace py.Views
         //选中拼音
         private void SelectedPinyin(object sender, RoutedEventArgs e)
         {
-            var radioButton = sender as Button;
-            if (radioButton != null)
+            var button = sender as Button;
+            if (button != null)
             {
-                string pinyin = radioButton.Content.ToString();
+                string pinyin = button.Content.ToString();
                 this.PinYinPopup.IsOpen = false;
                 // Replaces the selection with "[char=reading]". The "=" makes Text_TextChanged
                 // colour it as a polyphone marker.
@@ -482,21 +482,21 @@ namespace py.Views
             // Searching from start, not from 0, makes a repeated sentence match the copy after the
             // previous segment.
             int currentTextIndex_ = text_All.IndexOf(highLightingText, start);
-            int hightLightingCount = 0;
+            int charCount = 0;
             try
             {
                 for (int i = 0; i < this.text.LineCount; i++)
                 {
                     int numberOfCharactersInLine = this.text.GetLineText(i).Length; // 包含换行符和空格的宽度
-                    hightLightingCount = numberOfCharactersInLine + hightLightingCount;
-                    if (hightLightingCount > start)
+                    charCount = numberOfCharactersInLine + charCount;
+                    if (charCount > start)
                     {
                         if (i >= 0 && i < this.text.LineCount)
                         {
                             // 30 matches the TextBlock LineHeight set in the XAML, so line i sits
                             // at 30·i pixels.
-                            double Height = 30;
-                            double scrollPos = Height * i;
+                            double lineHeight = 30;
+                            double scrollPos = lineHeight * i;
                             scrollViewer.ScrollToVerticalOffset(scrollPos);
                         }
                         break;
@@ -690,15 +690,15 @@ namespace py.Views
             param.Add("currentFrame", splitData.totalFrames - 1);
             param.Add("totalFrame", splitData.totalFrames);
             param.Add("taskId", splitData.taskId);
-            JObject getIntactUrl = await RequestApi.ConnectAudio(param);
-            if (getIntactUrl == null)
+            JObject audioResult = await RequestApi.ConnectAudio(param);
+            if (audioResult == null)
             {
                 MessageBox.Show("获取完整音频失败，请重试！");
                 return false;
             }
             // A non-null reply must contain intactOssUrl; that value becomes the job's full-audio
             // URL.
-            string intactUrl = getIntactUrl["intactOssUrl"].ToString();
+            string intactUrl = audioResult["intactOssUrl"].ToString();
             splitData.intactUrl = intactUrl;
             return true;
         }
@@ -893,19 +893,19 @@ namespace py.Views
             // audition text.
             param.Add("text", FilterTextUtil.filterText(splitData.textArray[splitData.currentSynthFrame - 1]));
             param.Add("taskId", splitData.taskId);
-            JObject ConnectAudio = await RequestApi.Synth(param);
-            if (ConnectAudio == null)
+            JObject synthResult = await RequestApi.Synth(param);
+            if (synthResult == null)
             {
                 return false;
             }
             // A reply with no code field counts as success. A code other than "200" shows the
             // server message and fails the frame.
-            if (ConnectAudio.ContainsKey("code") && "200" != ConnectAudio["code"].ToString())
+            if (synthResult.ContainsKey("code") && "200" != synthResult["code"].ToString())
             {
-                MessageBox.Show(ConnectAudio["message"].ToString());
+                MessageBox.Show(synthResult["message"].ToString());
                 return false;
             }
-            string ossMp3Url = ConnectAudio["ossMp3Url"].ToString();
+            string ossMp3Url = synthResult["ossMp3Url"].ToString();
             // Stores the audio for this frame so playback can find it by the same index.
             splitData.urlArray[splitData.currentSynthFrame - 1] = ossMp3Url;
             return true;
