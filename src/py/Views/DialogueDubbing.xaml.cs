@@ -88,7 +88,6 @@ namespace py.Views
         private void DialogueDubbing_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             Double width = this.ActualWidth;
-            Double height = this.ActualHeight;
             // The input box always follows 80% of the control's width.
             text.Width = width * 0.8;
         }
@@ -201,7 +200,7 @@ namespace py.Views
         /// Splitting an empty text is used only to get a fresh task id from the service; every line
         /// of one preview or export is then sent as a frame under that shared id.
         /// </summary>
-        private async Task<string> SplitText_()
+        private async Task<string> GetTaskId()
         {
             JObject jObject = new JObject
             {
@@ -300,7 +299,7 @@ namespace py.Views
                 return;
             }
             ChangePlayStatus("0");
-            string taskId = await SplitText_();
+            string taskId = await GetTaskId();
             // Lines are synthesized one after another in list order, with the list index as the
             // frame number. For 3 lines this sends frames 0, 1 and 2 with total 3, and only after
             // frame 2 asks for the joined audio.
@@ -559,7 +558,7 @@ namespace py.Views
             // playing under the loading screen.
             Playing(null, null);
             _mainWindow.ShowLoadingSynth();
-            string taskId = await SplitText_();
+            string taskId = await GetTaskId();
             string totalText = "";
             for (int i = 0; i < dialogueAnchors.Count; i++)
             {
