@@ -20,10 +20,10 @@ namespace py.Views
         public BackgroundMusic()
         {
             this.InitializeComponent();
-            this.SizeChanged += this.MainWindow_SizeChanged;
+            this.SizeChanged += this.BackgroundMusic_SizeChanged;
             this.DataContext = new BackgroundMusicViewModel();
         }
-        private void MainWindow_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
+        private void BackgroundMusic_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
         {
             //// 获取窗口当前的宽度 
             double width = this.ActualWidth;
@@ -33,7 +33,7 @@ namespace py.Views
 
             // The content area is sized at 69% of the control's width and 61% of its height, so
             // 1000×800 gives 690×488.
-            this.backgroundMusicRoot.Width = width * 0.69; ;
+            this.backgroundMusicRoot.Width = width * 0.69;
             this.backgroundMusicRoot.Height = height * 0.61;
         }
 
@@ -74,7 +74,7 @@ namespace py.Views
             op.Multiselect = false;
             op.Filter = "mp3文件|*.mp3";
             // Only an explicit false returns here; one file is chosen, as one music is used.
-            bool? istrue = op.ShowDialog(); if (istrue == false) return;
+            if (op.ShowDialog() == false) return;
 
             Close(null, null);
             var path = op.FileName;
@@ -98,8 +98,8 @@ namespace py.Views
 
         private void BackgroundMusic_Audition(object sender, RoutedEventArgs e)
         {
-            BackgroundMusicModel bm = (sender as FrameworkElement).DataContext as BackgroundMusicModel;
-            NAudioPlayerUtil.Instance.Play(bm.url, false);
+            BackgroundMusicModel music = (sender as FrameworkElement).DataContext as BackgroundMusicModel;
+            NAudioPlayerUtil.Instance.Play(music.url, false);
         }
 
         private void BackgroundMusic_Use(object sender, MouseButtonEventArgs e)
