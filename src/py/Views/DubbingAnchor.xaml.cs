@@ -22,20 +22,20 @@ namespace py.Views
         public DubbingAnchor()
         {
             InitializeComponent();
-            this.SizeChanged += MainWindow_SizeChanged;
+            this.SizeChanged += DubbingAnchor_SizeChanged;
             this.DataContext = new AnchorViewModel();
         }
         /// <summary>
         /// 变化时随之变化的属性
         /// </summary>
-        private void MainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void DubbingAnchor_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Sizes follow this control's own actual size, not the main window's; for example a
             // 1000 by 800 area gives a 690 by 544 root grid.
-            double mainWindowWidth = this.ActualWidth;
-            double mainWindowHeigh = this.ActualHeight;
-            dubbingAnchorRoot.Width =  mainWindowWidth * 0.69;
-            dubbingAnchorRoot.Height = mainWindowHeigh * 0.68;
+            double width = this.ActualWidth;
+            double height = this.ActualHeight;
+            dubbingAnchorRoot.Width =  width * 0.69;
+            dubbingAnchorRoot.Height = height * 0.68;
         }
 
         private void Close(object sender, RoutedEventArgs e)
