@@ -198,8 +198,8 @@ namespace py
             // characters "-1" start with "-", so the number is "1". "menu10.png" gives "10"
             // directly.
             var url = (sender as FrameworkElement).DataContext as string;
-            var pngs = url.Replace(".png", "|").Split('|')[0];
-            var no = pngs.Substring(pngs.Length - 2, 2);
+            var stem = url.Replace(".png", "|").Split('|')[0];
+            var no = stem.Substring(stem.Length - 2, 2);
             if ("-" == no.Substring(0, 1))
             {
                 no = no.Substring(1, 1);
