@@ -332,7 +332,6 @@ namespace py.Views {
                 TimeSpan ts2 = new TimeSpan(DateTime2.Ticks);
 
                 TimeSpan ts = ts1 - ts2;
-                TimeSpan ts4 = ts1.Subtract(ts2).Duration();
                 // Adds the seconds and milliseconds components as plain numbers, so 2.5 s gives 2
                 // + 500 = 502, and whole minutes are dropped.
                 dateDiff = ts.Seconds + ts.Milliseconds;
