@@ -211,12 +211,12 @@ namespace py.UserComponent
                 // 重新获取验证码，60秒倒数
 
                 // 倒计时时长
-                int Verification_Code = 60;
+                int countdownSeconds = 60;
 
                 var block = sender as TextBlock;
                 var blockVal = block.Text.ToString();
                 block.IsEnabled = false;
-                for (int i = Verification_Code-1; i >= 0; i--)
+                for (int i = countdownSeconds-1; i >= 0; i--)
                 {
                     block.Text = "重新获取(" + i.ToString() + "s)";
                     await Task.Delay(TimeSpan.FromSeconds(1)).ConfigureAwait(true);

@@ -371,13 +371,13 @@ namespace py.UserComponent
         //刷新会员信息
         private async void FlushVipInfo(object sender, RoutedEventArgs e)
         {
-            int Verification_Code = 5;
+            int countdownSeconds = 5;
             // FlushUserInfo is started without waiting for it, so the countdown runs while the
             // request is still in flight.
             FlushUserInfo();
             // With 5 the loop shows 4s, 3s, 2s, 1s and 0s, one second each, and then restores the
             // button label about five seconds after the click.
-            for (int i = Verification_Code - 1; i >= 0; i--)
+            for (int i = countdownSeconds - 1; i >= 0; i--)
             {
                 flushVip.Content = i.ToString() + "s";
                 await Task.Delay(TimeSpan.FromSeconds(1));
