@@ -62,7 +62,7 @@ namespace py.UserComponent
 
         List<RecordsOfConsumptionModle> recordsOfConsumptionList = new List<RecordsOfConsumptionModle>();
 
-        private static RecordsOfConsumptionModle recordsOfConsumptionModle;
+        private static RecordsOfConsumptionModle selectedRecord;
 
         public async void initRecordsOfConsumption()
         {
@@ -199,8 +199,8 @@ namespace py.UserComponent
             // The shared static selection wins over the first record; it is set only by a record's
             // invoice button and stays set for every later instance, so a record chosen earlier is
             // still the one invoiced after switching tabs.
-            param.Add("bills", (recordsOfConsumptionModle ?? recordsOfConsumptionList[0]).tradeno);
-            param.Add("fee", (recordsOfConsumptionModle ?? recordsOfConsumptionList[0]).fee);
+            param.Add("bills", (selectedRecord ?? recordsOfConsumptionList[0]).tradeno);
+            param.Add("fee", (selectedRecord ?? recordsOfConsumptionList[0]).fee);
 
             // Not awaited; Invoice closes the loading overlay itself once the request finishes.
             Invoice(param);
@@ -232,8 +232,8 @@ namespace py.UserComponent
                 MessageBox.Show("未消费过，无法开票！", "");
                 return;
             }
-            param.Add("bills", (recordsOfConsumptionModle ?? recordsOfConsumptionList[0]).tradeno);
-            param.Add("fee", (recordsOfConsumptionModle ?? recordsOfConsumptionList[0]).fee);
+            param.Add("bills", (selectedRecord ?? recordsOfConsumptionList[0]).tradeno);
+            param.Add("fee", (selectedRecord ?? recordsOfConsumptionList[0]).fee);
 
             Invoice(param);
         }
@@ -299,7 +299,7 @@ namespace py.UserComponent
             visibilityAboutUs.Visibility = Visibility.Collapsed;
             // The clicked button's DataContext is the record from the item template; this
             // selection is what both invoice submissions send.
-            recordsOfConsumptionModle = (sender as FrameworkElement).DataContext as RecordsOfConsumptionModle;
+            selectedRecord = (sender as FrameworkElement).DataContext as RecordsOfConsumptionModle;
         }
 
         private void OneOfTheConsumptionRecordsForInvoice(object sender, RoutedEventArgs e)

@@ -269,7 +269,7 @@ namespace py.UserComponent
                     // Uses the record chosen from a history row if the current list still contains
                     // it (by the model's Equals). Otherwise it falls back to the first bill in the
                     // list.
-                    RecordsOfConsumptionModle record = recordsOfConsumptionList.Contains(recordsOfConsumptionModle) ? recordsOfConsumptionModle : recordsOfConsumptionList[0];
+                    RecordsOfConsumptionModle record = recordsOfConsumptionList.Contains(selectedRecord) ? selectedRecord : recordsOfConsumptionList[0];
                     companyInvoice.Add("bills", record.tradeno);
                     companyInvoice.Add("fee", record.fee);
                     // Invoice runs asynchronously and takes care of closing the loading overlay
@@ -320,7 +320,7 @@ namespace py.UserComponent
                     }
                     // Picks the bill the same way as the company form: the chosen row if it is
                     // still listed, otherwise the first bill.
-                    RecordsOfConsumptionModle record = recordsOfConsumptionList.Contains(recordsOfConsumptionModle) ? recordsOfConsumptionModle : recordsOfConsumptionList[0];
+                    RecordsOfConsumptionModle record = recordsOfConsumptionList.Contains(selectedRecord) ? selectedRecord : recordsOfConsumptionList[0];
                     personInvoice.Add("bills", record.tradeno);
 
                     personInvoice.Add("fee", record.fee);
@@ -423,12 +423,11 @@ namespace py.UserComponent
             visibilityAboutUs.Visibility = Visibility.Hidden;
             // The clicked button sits in an ItemsControl row template, so its DataContext is that
             // row's bill.
-            var record = (sender as FrameworkElement).DataContext as RecordsOfConsumptionModle;
-            recordsOfConsumptionModle = record;
+            selectedRecord = (sender as FrameworkElement).DataContext as RecordsOfConsumptionModle;
         }
 
         //选择消费记录列表中的一个消费记录 
-        private static RecordsOfConsumptionModle recordsOfConsumptionModle = null;
+        private static RecordsOfConsumptionModle selectedRecord = null;
         private void OneOfTheConsumptionRecordsForInvoice(object sender, RoutedEventArgs e)
         {
             // Sends the user to the purchase history list, where each row's invoice button chooses
