@@ -717,12 +717,12 @@ namespace py.UserComponent
             // The month count is read back from the display string built in Vip_Loaded, whose form
             // is "N个月 ￥X"; the part before '个' is N. Changing that display format breaks this
             // parse.
-            int monthPrice = int.Parse(selectedVal.Split('个')[0].ToString());
+            int months = int.Parse(selectedVal.Split('个')[0].ToString());
             // A fresh model replaces the selected one so price, promotion price and quantity scale
             // with the month count. Example: a promotion price of "30.00" and 3 months give fee
             // "90" and quantity "3". Index 0 is passed, so selectSvipIndex_ is not moved by this
             // choice.
-            info = new VipInfoModel(0, SVipInfoModels_[0].title, SVipInfoModels_[0].productId, (basePrice * monthPrice).ToString(), (basePromotionPrice * monthPrice).ToString(), monthPrice.ToString(), SVipInfoModels_[0].textsize, SVipInfoModels_[0].productType, false);
+            info = new VipInfoModel(0, SVipInfoModels_[0].title, SVipInfoModels_[0].productId, (basePrice * months).ToString(), (basePromotionPrice * months).ToString(), months.ToString(), SVipInfoModels_[0].textsize, SVipInfoModels_[0].productType, false);
             createRQCodeBtn();
         }
 

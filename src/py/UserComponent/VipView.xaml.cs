@@ -73,7 +73,7 @@ namespace py.UserComponent
 		/// <summary>
 		/// First open MainWindow, looked up once when the control is constructed.
 		/// </summary>
-		MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault() as MainWindow;
+		MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
 		public VipView()
 		{
 			InitializeComponent();
@@ -617,7 +617,7 @@ namespace py.UserComponent
 
 
 			// Looked up again when this runs, rather than using the instance field.
-			MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault() as MainWindow;
+			MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
 			// Called whether or not the refresh succeeded.
 			_mainWindow.ChangeLoginStatus();
 			try
@@ -792,14 +792,14 @@ namespace py.UserComponent
 				return;
 			}
 
-			string t = upSvip.SelectedItem.ToString();
+			string selectedVal = upSvip.SelectedItem.ToString();
 			// The first upgrade item's price needs the character 价 before its number; the text
 			// after it, up to the decimal point, is taken. E.g. "…价40.00" gives 40, promotion
 			// "30.00" gives 30, "3个月 ￥90" gives 3.
-			int temp = int.Parse(SVipInfoModels_[0].price.Split('.')[0].Split('价')[1]);
-			int temp3 = int.Parse(SVipInfoModels_[0].promotionPrice.Split('.')[0]);
+			int basePrice = int.Parse(SVipInfoModels_[0].price.Split('.')[0].Split('价')[1]);
+			int basePromotionPrice = int.Parse(SVipInfoModels_[0].promotionPrice.Split('.')[0]);
 
-			int temp2 = int.Parse((t.Split('个')[0]).ToString());
+			int months = int.Parse((selectedVal.Split('个')[0]).ToString());
 
 			// Builds a new model from the first upgrade item with its index set to 0, both prices
 			// multiplied by the month count and the month count itself, e.g. "120", "90" and "3"
@@ -808,9 +808,9 @@ namespace py.UserComponent
 				0,
 				SVipInfoModels_[0].title,
 				SVipInfoModels_[0].productId,
-				(temp * temp2).ToString(),
-				(temp3 * temp2).ToString(),
-				temp2.ToString(),
+				(basePrice * months).ToString(),
+				(basePromotionPrice * months).ToString(),
+				months.ToString(),
 				SVipInfoModels_[0].textsize,
 				SVipInfoModels_[0].productType,
 				false
@@ -837,14 +837,14 @@ namespace py.UserComponent
 		private void TextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 
-			MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault() as MainWindow;
+			MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
 			// Opens the benefits view in the main window.
 			_mainWindow.ShowEquity();
 		}
 		private void VipRightLookDetail(object sender, MouseButtonEventArgs e)
 		{
 
-			MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault() as MainWindow;
+			MainWindow _mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
 			// Opens the membership rights detail view in the main window.
 			_mainWindow.ShowVipRight();
 		}
