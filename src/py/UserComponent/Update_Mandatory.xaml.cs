@@ -76,19 +76,19 @@ namespace py.UserComponent
             try
             {
                 string dir = Directory.GetCurrentDirectory();
-                string updateNewName = Path.Combine(dir, "py_update.new");
-                string OldName = Path.Combine(dir, "py.exe");
-                string NewName = Path.Combine(dir, "py.old");
-                if (!File.Exists(updateNewName))
+                string newFilePath = Path.Combine(dir, "py_update.new");
+                string currentExePath = Path.Combine(dir, "py.exe");
+                string backupExePath = Path.Combine(dir, "py.old");
+                if (!File.Exists(newFilePath))
                 {
                     throw new FileNotFoundException("py_update.new");
                 }
                 
                 _mainWindow.Close();
                 
-                File.Move(OldName, NewName, true);
-                File.Move(updateNewName, OldName);
-                Process.Start(OldName);
+                File.Move(currentExePath, backupExePath, true);
+                File.Move(newFilePath, currentExePath);
+                Process.Start(currentExePath);
             }
             catch (Exception ex)
             {
