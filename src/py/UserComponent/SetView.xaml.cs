@@ -14,6 +14,7 @@ using System.Windows.Input;
 using py.Utils;
 using Microsoft.Win32;
 using py.Api;
+using py.Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
@@ -32,7 +33,7 @@ namespace py.UserComponent
 
             Loaded += SetView_Loaded;
 
-            currentVersion.Text = "1.2.2";
+            currentVersion.Text = APP.CurrentVersion;
             softName.Text = "培音";
             webSite.Text = "https://www.voice-studio.example/";
         }
@@ -196,19 +197,19 @@ namespace py.UserComponent
         private async void UpdateSoft(object sender, RoutedEventArgs e) 
         {
 
-            JObject hotList = await RequestApi.GrayControl(null);
-            if(hotList["status"].ToString().Equals("0")) {
+            JObject updateInfo = await RequestApi.GrayControl(null);
+            if(updateInfo["status"].ToString().Equals("0")) {
 
 
-                string newVersionInfo = hotList["newversioncode"].ToString();
+                string newVersionInfo = updateInfo["newversioncode"].ToString();
 
                 string newVersion = newVersionInfo.Split('|')[0];
 
                 string newvIntro = newVersionInfo.Split('|')[1];
 
-                Version sysNewVInt = new Version(newVersion);
-                Version sysOldVInt = new Version("1.2.2");
-                if (sysOldVInt < sysNewVInt )
+                Version latestVersion = new Version(newVersion);
+                Version installedVersion = new Version(APP.CurrentVersion);
+                if (installedVersion < latestVersion )
                 {
                     _mainWindow.ShowUpdate_Mandatory();
                 }
