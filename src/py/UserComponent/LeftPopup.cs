@@ -7,47 +7,48 @@ using System.Windows.Markup;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
+using py.Common;
 
 namespace py.UserComponent
 {
-    public partial class LeftPopup : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class LeftPopup : UserControl
     {
         public LeftPopup()
         {
             InitializeComponent();
-            version.Text = "1.2.2";
+            version.Text = APP.CurrentVersion;
         }
 
 
-        private void ShowAppletPopup(System.Object sender, System.Windows.Input.MouseEventArgs e)
+        private void ShowAppletPopup(object sender, MouseEventArgs e)
         {
             showAppletPopup.IsOpen = false;
             showAppletPopup.IsOpen = true;
         }
 
-        private void CloseShowAppletPopup(System.Object sender, System.Windows.Input.MouseEventArgs e)
+        private void CloseShowAppletPopup(object sender, MouseEventArgs e)
         {
             showAppletPopup.IsOpen = false;
         }
 
 
 
-        private void ShowPhonePopup(System.Object sender, System.Windows.Input.MouseEventArgs e)
+        private void ShowPhonePopup(object sender, MouseEventArgs e)
         {
             showPhonePopup.IsOpen = true;
         }
 
-        private void CloseShowPhonePopup(System.Object sender, System.Windows.Input.MouseEventArgs e)
+        private void CloseShowPhonePopup(object sender, MouseEventArgs e)
         {
             showPhonePopup.IsOpen = false;
         }
 
-        private void ShowSetPopup(System.Object sender, System.Windows.Input.MouseEventArgs e)
+        private void ShowSetPopup(object sender, MouseEventArgs e)
         {
             showSetPopup.IsOpen = true;
         }
 
-        private void CloseShowSetAppletPopup(System.Object sender, System.Windows.Input.MouseEventArgs e)
+        private void CloseShowSetAppletPopup(object sender, MouseEventArgs e)
         {
             showSetPopup.IsOpen = false;
         }

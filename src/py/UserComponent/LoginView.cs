@@ -21,7 +21,7 @@ using Newtonsoft.Json.Linq;
 
 namespace py.UserComponent
 {
-    public partial class LoginView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class LoginView : UserControl
     {
         private String code = "";
         private JObject wxLoginQrcode;
@@ -79,7 +79,7 @@ namespace py.UserComponent
         }
 
 
-        private async void Login_Loaded(Object sender, RoutedEventArgs e)
+        private async void Login_Loaded(object sender, RoutedEventArgs e)
         {
             // 加载微信登录二维码
             loading.Visibility = Visibility.Visible;
@@ -199,7 +199,7 @@ namespace py.UserComponent
             }
             _mainWindow.CloseLoadingLogin();
         }
-        private async void clickGetCode(System.Object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private async void clickGetCode(object sender, MouseButtonEventArgs e)
         {
             if (phoneNumber.Text.Trim().Length == 11)
             {
@@ -243,7 +243,7 @@ namespace py.UserComponent
 
 
         }
-        private async void clickMobileLogin(System.Object sender, System.Windows.RoutedEventArgs e)
+        private async void clickMobileLogin(object sender, RoutedEventArgs e)
         {
             // 验证手机号是否合法 验证验证码是否正确 
             if (phoneNumber.Text.Trim().Length != 11)
@@ -331,7 +331,7 @@ namespace py.UserComponent
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void CloseLogin(System.Object sender, System.Windows.RoutedEventArgs e)
+        private void CloseLogin(object sender, RoutedEventArgs e)
         {
             if (timer != null)
             {
@@ -343,7 +343,7 @@ namespace py.UserComponent
 
 
 
-        private async void refreshLoginUrl(System.Object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private async void refreshLoginUrl(object sender, MouseButtonEventArgs e)
         {
             Timer_AllStop();
             loading.Visibility = Visibility.Visible;
