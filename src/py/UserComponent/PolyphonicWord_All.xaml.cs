@@ -36,8 +36,7 @@ namespace py.UserComponent
 
         private void MainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            double parentWindow = this.ActualHeight;
-            polyphonicWord_AllRoot.Height = parentWindow * 0.8;
+            polyphonicWord_AllRoot.Height = this.ActualHeight * 0.8;
         }
 
         // 多音字初始化
@@ -62,10 +61,9 @@ namespace py.UserComponent
         // 替换多音字
         private void Pinyin_Checked(object sender, RoutedEventArgs e)
         {
-            var parent = sender as FrameworkElement;
-            var radioButton = parent.DataContext as Pinyin;
-            var polyphonicWord = radioButton.word;
-            var title = radioButton.title;  // pinyin title
+            var pinyin = (sender as FrameworkElement).DataContext as Pinyin;
+            var polyphonicWord = pinyin.word;
+            var title = pinyin.title;  // pinyin title
             // 去掉已有的拼音标注
             var regex = new Regex(@"\["+polyphonicWord+@"=[a-z]+[1-9]]");
             string text = regex.Replace(Text, polyphonicWord.ToString());   // 合成框文字
