@@ -195,16 +195,16 @@ namespace py.UserComponent
             _mainWindow.ShowLoading("");
             string time1 = startTime.Text;
             string time2 = endTime.Text;
-            string newFolderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
+            string previewPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
             bool result = false;
             await Task.Run((() =>
             {
-                result = FFmpegUtil.CutAudio(SelectAudioUrl, newFolderPath, time1,time2);
+                result = FFmpegUtil.CutAudio(SelectAudioUrl, previewPath, time1,time2);
             }));
             _mainWindow.CloseLoading();
             if (result)
             {
-                PlayAudio(newFolderPath);
+                PlayAudio(previewPath);
             }
             else
             {

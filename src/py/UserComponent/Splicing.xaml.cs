@@ -120,16 +120,16 @@ namespace py.UserComponent
                 return;
             }
             _mainWindow.ShowLoading("");
-            string newFolderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
+            string previewPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
             bool result = false;
             await Task.Run((() =>
             {
-                result = FFmpegUtil.Splicing(SelectAudioUrl,SelectAudioUrl2,newFolderPath,delay);
+                result = FFmpegUtil.Splicing(SelectAudioUrl,SelectAudioUrl2,previewPath,delay);
             }));
             _mainWindow.CloseLoading();
             if (result)
             {
-                PlayAudio(newFolderPath);
+                PlayAudio(previewPath);
             }
             else
             {
