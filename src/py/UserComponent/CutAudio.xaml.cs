@@ -101,9 +101,9 @@ namespace py.UserComponent
                 _device = new WaveOutEvent();
                 _device.Init(_reader);
                 
-                TimeSpan tt = _reader.TotalTime;
-                sliderProgress.Maximum = (int)tt.TotalMilliseconds;
-                lblDuration.Text = tt.ToString("mm\\:ss");
+                TimeSpan totalTime = _reader.TotalTime;
+                sliderProgress.Maximum = (int)totalTime.TotalMilliseconds;
+                lblDuration.Text = totalTime.ToString("mm\\:ss");
                 
                 _cts = new CancellationTokenSource();
                 dt = new DispatcherTimer();
@@ -300,8 +300,8 @@ namespace py.UserComponent
         public  bool CheckAudioDevice()
         {
             MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
-            MMDeviceCollection DevCollection = enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
-            if (DevCollection.Count > 0)
+            MMDeviceCollection devices = enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
+            if (devices.Count > 0)
             {
                 return true;
             }
