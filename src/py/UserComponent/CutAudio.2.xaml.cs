@@ -89,9 +89,9 @@ namespace py.UserComponent
                 _reader = new MediaFoundationReader(SelectAudioUrl);
                 _device = new WaveOutEvent();
                 _device.Init(_reader);
-                TimeSpan t = _reader.TotalTime;
-                sliderProgress.Maximum = (int)t.TotalMilliseconds;
-                lblDuration.Text = t.ToString(@"mm\:ss");
+                TimeSpan totalTime = _reader.TotalTime;
+                sliderProgress.Maximum = (int)totalTime.TotalMilliseconds;
+                lblDuration.Text = totalTime.ToString(@"mm\:ss");
                 _cts = new System.Threading.CancellationTokenSource();
                 dt = new DispatcherTimer();
                 dt.Interval = TimeSpan.FromSeconds(0.5d);
@@ -100,10 +100,10 @@ namespace py.UserComponent
 
                 _device.PlaybackStopped += Device_OnPlaybackStopped_;
             }
-            catch (Exception es)
+            catch (Exception ex)
             {
                 Playing(null,null);
-                System.Windows.MessageBox.Show(es.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
                 return;
             }
             _device?.Play();
@@ -145,17 +145,17 @@ namespace py.UserComponent
         {
             try
             {
-                TimeSpan c = _reader?.CurrentTime ?? TimeSpan.Zero;
-                Console.WriteLine(c);
+                TimeSpan position = _reader?.CurrentTime ?? TimeSpan.Zero;
+                Console.WriteLine(position);
                 if (!_sliderLock)
                 {
-                    sliderProgress.Value = (int)c.TotalMilliseconds;
-                    lblPosition.Text = c.ToString(@"mm\:ss");
+                    sliderProgress.Value = (int)position.TotalMilliseconds;
+                    lblPosition.Text = position.ToString(@"mm\:ss");
                 }
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(v.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -177,7 +177,7 @@ namespace py.UserComponent
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(1);
+            StartWork(1);
         }
 
         //截取并导出
@@ -188,11 +188,11 @@ namespace py.UserComponent
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(2);
+            StartWork(2);
         }
 
         //开始生成
-        private async void StratWork(int Type)
+        private async void StartWork(int Type)
         {
             ChangePlayStatus("-1");
             py.Utils.NAudioPlayerUtil.Instance.DisPose();

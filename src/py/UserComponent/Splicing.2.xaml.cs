@@ -86,7 +86,7 @@ namespace py.UserComponent
                 System.Windows.MessageBox.Show("请选择第二个音频...");
                 return;
             }
-            StratWork(1);
+            StartWork(1);
         }
 
         //生成并导出
@@ -102,11 +102,11 @@ namespace py.UserComponent
                 System.Windows.MessageBox.Show("请选择第二个音频...");
                 return;
             }
-            StratWork(2);
+            StartWork(2);
         }
 
         //开始生成
-        private async void StratWork(int Type)
+        private async void StartWork(int Type)
         {
             _mainWindow.ShowLoading();
             JObject result = await RequestApi.SmallTools(new JObject {{ "bgmurl",  SelectAudioUrl2 },{ "delay", delay },{ "mp3url",  SelectAudioUrl },{ "workType", 7 }});
