@@ -405,8 +405,7 @@ namespace py.UserComponent
                 MessageBox.Show(result["message"].ToString());
                 return false;
             }
-            String newMixUrl = result["mixUrl"].ToString();
-            mixUrl = newMixUrl;
+            mixUrl = result["mixUrl"].ToString();
             return true;
         }
 
