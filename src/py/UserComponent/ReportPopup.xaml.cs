@@ -64,7 +64,6 @@ namespace py.UserComponent
 			string filePath = ofd.FileName;
 
 			string fileNameExt = filePath.Substring(filePath.LastIndexOf("\\") + 1);
-			string fileName = fileNameExt.Split('.')[0];
 			string fileExt = fileNameExt.Substring(fileNameExt.LastIndexOf('.') + 1);
 
 			DateTime dt = DateTime.Now;
@@ -98,7 +97,6 @@ namespace py.UserComponent
 			string filePath = ofd.FileName;
 
 			string fileNameExt = filePath.Substring(filePath.LastIndexOf("\\") + 1);
-			string fileName = fileNameExt.Split('.')[0];
 			string fileExt = fileNameExt.Substring(fileNameExt.LastIndexOf('.') + 1);
 
 			DateTime dt = DateTime.Now;
@@ -130,7 +128,6 @@ namespace py.UserComponent
 			string filePath = ofd.FileName;
 
 			string fileNameExt = filePath.Substring(filePath.LastIndexOf("\\") + 1);
-			string fileName = fileNameExt.Split('.')[0];
 			string fileExt = fileNameExt.Substring(fileNameExt.LastIndexOf('.') + 1);
 
 			DateTime dt = DateTime.Now;
