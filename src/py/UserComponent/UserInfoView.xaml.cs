@@ -122,7 +122,7 @@ namespace py.UserComponent
             List<RecordsOfConsumptionModle> recordsOfConsumptionList_ = new List<RecordsOfConsumptionModle>();
             foreach (JObject item in result["history"])
             {
-                RecordsOfConsumptionModle RecordsOfConsumption = new RecordsOfConsumptionModle(
+                RecordsOfConsumptionModle record = new RecordsOfConsumptionModle(
                    item["description"].ToString(),
                    item["time"].ToString(),
                    item["userid"].ToString(),
@@ -130,7 +130,7 @@ namespace py.UserComponent
                    item["tradeno"].ToString(),
                    item["type"].ToString());
 
-                recordsOfConsumptionList_.Add(RecordsOfConsumption);
+                recordsOfConsumptionList_.Add(record);
             }
 
             // The new list becomes both the displayed source and the field the invoice handlers
