@@ -440,8 +440,8 @@ namespace py.UserComponent
 
             // Element 0 is always the lyrics URL. Element 1 exists only when the server also
             // returned subtitles.
-            ArrayList arrayList = await GetLrc(mixUrl);
-            if (arrayList == null)
+            ArrayList subtitleUrls = await GetLrc(mixUrl);
+            if (subtitleUrls == null)
             {
                 _mainWindow.CloseLoadingSave();
                 MessageBox.Show("生成字幕失败，请重试！");
@@ -454,24 +454,24 @@ namespace py.UserComponent
             // Upload order is mix, lyrics, optional subtitles. The ossUrl indexes below rely on
             // this same order.
             jArray.Add(mixUrl);
-            jArray.Add(arrayList[0]);
+            jArray.Add(subtitleUrls[0]);
 
-            if (2 == arrayList.Count)
+            if (2 == subtitleUrls.Count)
             {
-                jArray.Add(arrayList[1]);
+                jArray.Add(subtitleUrls[1]);
             }
 
             jObject.Add("files", jArray);
-            JObject result_ = await RequestApi.uploadFileToOss(jObject);
-            if (result_ != null)
+            JObject uploadResult = await RequestApi.uploadFileToOss(jObject);
+            if (uploadResult != null)
             {
-                mixUrl = result_["ossUrl"][0].ToString();
-                lrcUrl = result_["ossUrl"][1].ToString();
+                mixUrl = uploadResult["ossUrl"][0].ToString();
+                lrcUrl = uploadResult["ossUrl"][1].ToString();
                 try
                 {
                     // When no subtitles were uploaded, index 2 does not exist, and the empty
                     // string marks "no subtitles".
-                    srtUrl = result_["ossUrl"][2].ToString();
+                    srtUrl = uploadResult["ossUrl"][2].ToString();
                 }
                 catch
                 {
