@@ -180,18 +180,18 @@ namespace py.UserComponent
 
             if (!this.CheckLoginAndVip()) { return; }
 
-            OpenFileDialog openVideo = new OpenFileDialog();
-            openVideo.Title = "培音-选择文本文件";
-            openVideo.RestoreDirectory = true;
-            openVideo.Multiselect = true; // 启用多选
-            openVideo.Filter = "文本文件|*.txt;*.doc;*.docx;*.ass;*.srt";
+            OpenFileDialog openText = new OpenFileDialog();
+            openText.Title = "培音-选择文本文件";
+            openText.RestoreDirectory = true;
+            openText.Multiselect = true; // 启用多选
+            openText.Filter = "文本文件|*.txt;*.doc;*.docx;*.ass;*.srt";
 
-            bool? openResult = openVideo.ShowDialog();
+            bool? openResult = openText.ShowDialog();
             if (openResult.Value)
             {
                 ChangeLoadingStatus_Copywriting("3", "1");
                 //文件路径
-                var fileName = openVideo.FileName;
+                var fileName = openText.FileName;
                 //截取文件名
                 var str = fileName.Substring(fileName.LastIndexOf("\\") + 1);
 
