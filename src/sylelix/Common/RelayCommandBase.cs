@@ -1,5 +1,5 @@
 /*
- * Turns two assignable delegates into a WPF ICommand; with no DoCanExcute set, CanExecute returns
+ * Turns two assignable delegates into a WPF ICommand; with no DoCanExecute set, CanExecute returns
  * false, so the command stays disabled.
  */
 using System;
@@ -11,15 +11,15 @@ namespace sylelix.Common
     {
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => DoCanExcute?.Invoke(parameter) ?? false;
+        public bool CanExecute(object parameter) => DoCanExecute?.Invoke(parameter) ?? false;
 
 
         public void Execute(object parameter)
         {
-            DoExcute?.Invoke(parameter);
+            DoExecute?.Invoke(parameter);
         }
-        public Action<object> DoExcute { get; set; }
+        public Action<object> DoExecute { get; set; }
 
-        public Func<object, bool> DoCanExcute { get; set; }
+        public Func<object, bool> DoCanExecute { get; set; }
     }
 }
