@@ -1,7 +1,7 @@
 /*
  * Lets a signed-in premium member pick one MP3 file and export it converted to the format chosen
  * with five type buttons. ClickSelect checks login and premium status before storing the path in
- * SelectAudioUrl, and the type buttons overwrite ForamtType. ClickExport reads both to suggest a
+ * SelectAudioUrl, and the type buttons overwrite FormatType. ClickExport reads both to suggest a
  * save name, then runs FFmpegUtil.Format off the UI thread between the main window's loading
  * overlay calls. An export before any selection only shows a prompt.
  */
@@ -43,14 +43,14 @@ namespace py.UserComponent.ToolsComponent
         /// Used only as the extension of the suggested save name; it starts as aac, the same value
         /// ClickType1 sets.
         /// </summary>
-        private string ForamtType = "aac";
+        private string FormatType = "aac";
 
 
         public Format()
         {
             InitializeComponent();
 
-            this.ForamtType = "aac";
+            this.FormatType = "aac";
 
         }
         private string AudioUrl = "";
@@ -98,7 +98,7 @@ namespace py.UserComponent.ToolsComponent
             // Example: talk.mp3 with m4a chosen suggests talk_格式转换.m4a; FFmpegUtil.Format gets
             // only the two paths, so the chosen type reaches it only through this path's
             // extension.
-            saveFileDialog.FileName = fileNameNoExt + "_格式转换." + this.ForamtType;
+            saveFileDialog.FileName = fileNameNoExt + "_格式转换." + this.FormatType;
             saveFileDialog.DefaultExt = ".mp3";
             saveFileDialog.Filter = "所有文件|*.*";
 
@@ -131,25 +131,25 @@ namespace py.UserComponent.ToolsComponent
 
         private void ClickType1(object sender, RoutedEventArgs e)
         {
-            this.ForamtType = "aac";
+            this.FormatType = "aac";
         }
 
         private void ClickType2(object sender, RoutedEventArgs e)
         {
-            this.ForamtType = "mov";
+            this.FormatType = "mov";
         }
 
         private void ClickType3(object sender, RoutedEventArgs e)
         {
-            this.ForamtType = "wav";
+            this.FormatType = "wav";
         }
         private void ClickType4(object sender, RoutedEventArgs e)
         {
-            this.ForamtType = "flac";
+            this.FormatType = "flac";
         }
         private void ClickType5(object sender, RoutedEventArgs e)
         {
-            this.ForamtType = "m4a";
+            this.FormatType = "m4a";
         }
     }
 }
