@@ -29,7 +29,7 @@ namespace py.UserComponent.ToolsComponent
             InitializeComponent();
         }
 
-        private string SelectAudioUrl = "";
+        private string SelectVideoUrl = "";
 
         private int TotalMilliseconds = 0;
 
@@ -55,14 +55,14 @@ namespace py.UserComponent.ToolsComponent
             openFileDialog.Filter = "mp4文件|*.mp4";
             if (openFileDialog.ShowDialog().Value)
             {
-                SelectAudioUrl = openFileDialog.FileName;
+                SelectVideoUrl = openFileDialog.FileName;
                 OneAudio.Text = Path.GetFileName(openFileDialog.FileName);
                 // NAudio opens the video only to read its duration, truncated to whole
                 // milliseconds, and the reader is disposed straight afterwards. A video whose
                 // audio it cannot read is not selected.
                 try
                 {
-                    using (AudioFileReader audioFile = new AudioFileReader(SelectAudioUrl))
+                    using (AudioFileReader audioFile = new AudioFileReader(SelectVideoUrl))
                     {
                         int duration = (int)audioFile.TotalTime.TotalMilliseconds;
                         TotalMilliseconds = duration;
@@ -70,7 +70,7 @@ namespace py.UserComponent.ToolsComponent
                 }
                 catch (Exception)
                 {
-                    SelectAudioUrl = "";
+                    SelectVideoUrl = "";
                     OneAudio.Text = "点击选择视频";
                     MessageBox.Show("无法读取该视频的音频，请换一个视频");
                 }
@@ -92,7 +92,7 @@ namespace py.UserComponent.ToolsComponent
                 _mainWindow.ShowVipPopup_Svip();
                 return;
             }
-            if (SelectAudioUrl == "")
+            if (SelectVideoUrl == "")
             {
                 MessageBox.Show("请先选择视频...");
                 return;
@@ -100,7 +100,7 @@ namespace py.UserComponent.ToolsComponent
 
             // The suggested name adds a suffix to the video's base name. The user may change it or
             // cancel, and cancelling runs nothing.
-            string fileNameNoExt = System.IO.Path.GetFileNameWithoutExtension(SelectAudioUrl);
+            string fileNameNoExt = System.IO.Path.GetFileNameWithoutExtension(SelectVideoUrl);
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
             saveFileDialog.FileName = fileNameNoExt + "_音频提取.mp3";
             saveFileDialog.DefaultExt = ".mp3";
@@ -117,7 +117,7 @@ namespace py.UserComponent.ToolsComponent
                 // overlay is closed before the result message appears.
                 await Task.Run(() =>
                 {
-                    result=FFmpegUtil.ExtractAudio(SelectAudioUrl, SavePath);
+                    result=FFmpegUtil.ExtractAudio(SelectVideoUrl, SavePath);
                 });
                 _mainWindow.CloseLoading();
                 if (result)

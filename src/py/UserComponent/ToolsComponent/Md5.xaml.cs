@@ -1,6 +1,6 @@
 /*
  * Lets a signed-in member with either membership flag pick one MP4 file and export a rewritten
- * copy through FFmpegUtil.Md5. ClickSelect stores the chosen path in SelectVidioUrl. ClickExport
+ * copy through FFmpegUtil.Md5. ClickSelect stores the chosen path in SelectVideoUrl. ClickExport
  * needs that path to be set, asks for a save location, and runs the rewrite on a worker thread
  * while the main window shows its loading overlay.
  */
@@ -30,7 +30,7 @@ namespace py.UserComponent.ToolsComponent
 {
     public partial class Md5 : UserControl
     {
-        private string SelectVidioUrl = "";
+        private string SelectVideoUrl = "";
 
         MainWindow _mainWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(window => window is MainWindow) as MainWindow;
 
@@ -63,7 +63,7 @@ namespace py.UserComponent.ToolsComponent
 
             if (openFileDialog.ShowDialog() == true)
             {
-                this.SelectVidioUrl = openFileDialog.FileName;
+                this.SelectVideoUrl = openFileDialog.FileName;
 
                 // The label shows only the file name, while the full path is kept for the export.
                 OneAudio.Text = Path.GetFileName(openFileDialog.FileName);
@@ -72,13 +72,13 @@ namespace py.UserComponent.ToolsComponent
 
         private async void ClickExport(object sender, RoutedEventArgs e)
         {
-            if(this.SelectVidioUrl == "")
+            if(this.SelectVideoUrl == "")
             {
                 MessageBox.Show("请先选择视频...");
                 return;
             }
 
-            string fileNameNoExt = Path.GetFileNameWithoutExtension(this.SelectVidioUrl);
+            string fileNameNoExt = Path.GetFileNameWithoutExtension(this.SelectVideoUrl);
 
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             // Example: clip.mp4 suggests clip_md5修改.mp4; the user may still type any name, and the
@@ -98,7 +98,7 @@ namespace py.UserComponent.ToolsComponent
                 // completes, so the message reflects the finished call.
                 await Task.Run(() =>
                 {
-                    result = FFmpegUtil.Md5(this.SelectVidioUrl, SavePath);
+                    result = FFmpegUtil.Md5(this.SelectVideoUrl, SavePath);
                 });
 
                 _mainWindow.CloseLoading();

@@ -126,7 +126,7 @@ namespace py.UserComponent.ToolsComponent
         #endregion
 
         #region 字段、属性、构造函数
-        private string VudioUrl = "";
+        private string VideoUrl = "";
         // 获取MainWindow
         private MainWindow _mainWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(window => window is MainWindow) as MainWindow;
         public Watermarkc()
