@@ -42,14 +42,14 @@ namespace py.UserComponent.ToolsComponent
         /// picked, and the preview and export handlers refuse to start while either is empty.
         /// </summary>
         private string SelectAudioUrl = "";
-        private string SelectAudioUrl2 = "";
+        private string SelectBgmUrl = "";
         private string AudioUrl = "";
         /// <summary>
         /// Volume multipliers are kept as text because FFmpegUtil.AddBgm takes strings. Each is the
         /// slider's whole value from 0 to 10, so slider position 3 gives "3".
         /// </summary>
-        private string AudioVolum="1";
-        private string BgmVolum = "1";
+        private string AudioVolume="1";
+        private string BgmVolume = "1";
 
         /// <summary>
         /// Seconds of music before the recording starts, seconds of music after it ends, and the
@@ -73,7 +73,7 @@ namespace py.UserComponent.ToolsComponent
                 MessageBox.Show("请先选择音频...");
                 return;
             }
-            if (SelectAudioUrl2 == "")
+            if (SelectBgmUrl == "")
             {
                 MessageBox.Show("请选择背景音乐...");
                 return;
@@ -92,7 +92,7 @@ namespace py.UserComponent.ToolsComponent
             // to the UI thread.
             await Task.Run(() =>
             {
-                result = FFmpegUtil.AddBgm(SelectAudioUrl, SelectAudioUrl2, newFolderPath, AudioVolum, BgmVolum, Delay, musicSeconds);
+                result = FFmpegUtil.AddBgm(SelectAudioUrl, SelectBgmUrl, newFolderPath, AudioVolume, BgmVolume, Delay, musicSeconds);
             });
 
             _mainWindow.CloseLoading();
@@ -113,7 +113,7 @@ namespace py.UserComponent.ToolsComponent
                 MessageBox.Show("请先选择音频...");
                 return;
             }
-            if (SelectAudioUrl2 == "")
+            if (SelectBgmUrl == "")
             {
                 MessageBox.Show("请选择背景音乐...");
                 return;
@@ -142,7 +142,7 @@ namespace py.UserComponent.ToolsComponent
                 bool result = false;
                 await Task.Run(() =>
                 {
-                    result = FFmpegUtil.AddBgm(SelectAudioUrl, SelectAudioUrl2, SavePath, AudioVolum, BgmVolum, Delay, musicSeconds);
+                    result = FFmpegUtil.AddBgm(SelectAudioUrl, SelectBgmUrl, SavePath, AudioVolume, BgmVolume, Delay, musicSeconds);
                 });
                 _mainWindow.CloseLoading();
                 if (result)
@@ -217,7 +217,7 @@ namespace py.UserComponent.ToolsComponent
 
                 // The recording is opened with NAudio only to read its length, and the reader is
                 // disposed right afterwards.
-                using (AudioFileReader audioFile = new AudioFileReader(SelectAudioUrl.ToString()))
+                using (AudioFileReader audioFile = new AudioFileReader(SelectAudioUrl))
                 {
                     TotalTime = (int)Math.Ceiling(audioFile.TotalTime.TotalSeconds);
                 }
@@ -250,21 +250,21 @@ namespace py.UserComponent.ToolsComponent
             openFileDialog.Filter = "mp3文件|*.mp3";
             if (openFileDialog.ShowDialog().Value)
             {
-                SelectAudioUrl2 = openFileDialog.FileName;
+                SelectBgmUrl = openFileDialog.FileName;
                 TwoAudio.Text = Path.GetFileName(openFileDialog.FileName);
             }
         }
 
         private void PauseOriVoiumChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            AudioVolum = ((int)audioSlider.Value).ToString();
-            oriText.Text = AudioVolum + "倍";
+            AudioVolume = ((int)audioSlider.Value).ToString();
+            oriText.Text = AudioVolume + "倍";
         }
 
         private void PauseBgmVoiumChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            BgmVolum = ((int)bgmSlider.Value).ToString();
-            bgmText.Text = BgmVolum + "倍";
+            BgmVolume = ((int)bgmSlider.Value).ToString();
+            bgmText.Text = BgmVolume + "倍";
         }
 
         private void DelayChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
