@@ -63,7 +63,7 @@ namespace py.UserComponent.ToolsComponent
             // because 120/1000 in integers would be 0.
             JObject json = new JObject
             {
-                {"delayThreshold", cy/1000.0},
+                {"delayThreshold", pauseMs/1000.0},
                 {"volumeThreshold", 30},
                 {"mp3url", SelectAudioUrl},
                 {"workType", 11},
@@ -91,9 +91,9 @@ namespace py.UserComponent.ToolsComponent
         {
             // The cast truncates the slider's double value, so 120.7 becomes 120. The text and the
             // request always use this same truncated figure.
-            cy = (int)shortSlider.Value;
-            shortText.Text = cy.ToString() + "ms";
-            shortDescText.Text = "注：将时长大于" + cy.ToString() + "毫秒的停顿缩短到" + cy.ToString() + "毫秒";
+            pauseMs = (int)shortSlider.Value;
+            shortText.Text = pauseMs.ToString() + "ms";
+            shortDescText.Text = "注：将时长大于" + pauseMs.ToString() + "毫秒的停顿缩短到" + pauseMs.ToString() + "毫秒";
         }
         #endregion
 
@@ -149,7 +149,7 @@ namespace py.UserComponent.ToolsComponent
         /// This starts at 120 to match the slider's XAML default, because ValueChanged may not fire
         /// before the first request.
         /// </summary>
-        private int cy = 120;
+        private int pauseMs = 120;
         public Shorten()
         {
             InitializeComponent();

@@ -42,7 +42,7 @@ namespace py.UserComponent.ToolsComponent
         /// Pause length passed to FFmpegUtil.Shorten; it is 120 until the slider moves, and after
         /// that shortChanged keeps it equal to the slider's whole value.
         /// </summary>
-        private int cy = 120;
+        private int pauseMs = 120;
 
 
         public Shorten()
@@ -113,7 +113,7 @@ namespace py.UserComponent.ToolsComponent
             bool result = false;
             await Task.Run(() =>
             {
-                result = FFmpegUtil.Shorten(SelectAudioUrl, newFolderPath, cy);
+                result = FFmpegUtil.Shorten(SelectAudioUrl, newFolderPath, pauseMs);
             });
 
             _mainWindow.CloseLoading();
@@ -164,7 +164,7 @@ namespace py.UserComponent.ToolsComponent
                 bool result = false;
                 await Task.Run(() =>
                 {
-                    result = FFmpegUtil.Shorten(SelectAudioUrl, SavePath, cy);
+                    result = FFmpegUtil.Shorten(SelectAudioUrl, SavePath, pauseMs);
                 });
 
                 _mainWindow.CloseLoading();
@@ -212,15 +212,15 @@ namespace py.UserComponent.ToolsComponent
         }
 
         /// <summary>
-        /// The cast truncates: a slider value of 250.8 gives cy = 250, shown as 250ms, and the note
+        /// The cast truncates: a slider value of 250.8 gives pauseMs = 250, shown as 250ms, and the note
         /// says pauses longer than 250 ms become 250 ms.
         /// </summary>
         private void shortChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            cy = (int)(this.shortSlider.Value);
-            shortText.Text = cy.ToString() + "ms";
+            pauseMs = (int)(this.shortSlider.Value);
+            shortText.Text = pauseMs.ToString() + "ms";
 
-            shortDescText.Text = "注：将时长大于"+ cy.ToString() + "毫秒的停顿缩短到"+ cy.ToString() + "毫秒";
+            shortDescText.Text = "注：将时长大于"+ pauseMs.ToString() + "毫秒的停顿缩短到"+ pauseMs.ToString() + "毫秒";
         }
     }
 }
