@@ -1,10 +1,10 @@
 /*
  * Re-encodes a chosen MP3 with a picked sample rate, bit rate and channel mode for signed-in
  * premium members, and can preview or save the result. Each slider position is an index into a
- * fixed list, not a rate. The change handlers copy the matching rate into cy or bt, and the radio
- * buttons set sd. The preview and export handlers pass these three values as strings to
- * FFmpegUtil.Extract on a worker thread, then play the preview through the shared AudioPlayer or
- * report the outcome.
+ * fixed list, not a rate. The change handlers copy the matching rate into sampleRate or bitRate,
+ * and the radio buttons set channels. The preview and export handlers pass these three values as
+ * strings to FFmpegUtil.Extract on a worker thread, then play the preview through the shared
+ * AudioPlayer or report the outcome.
  */
 using System;
 using System.Collections.Generic;
@@ -35,8 +35,8 @@ namespace py.UserComponent.ToolsComponent
             // and 0 to 6 for bit rates, so every position maps to an entry.
             cySlider.Maximum = GetSampleRates().Count - 1;
             btSlider.Maximum = GetBitRates().Count - 1;
-            // Moving both sliders to index 2 raises their ValueChanged handlers, which set cy to
-            // 16000 and bt to 96. The labels are also written directly.
+            // Moving both sliders to index 2 raises their ValueChanged handlers, which set sampleRate to
+            // 16000 and bitRate to 96. The labels are also written directly.
             cySlider.Value = 2;
             btSlider.Value = 2;
             cyText.Text = GetSampleRates()[2].ToString() + "hz";
@@ -47,12 +47,12 @@ namespace py.UserComponent.ToolsComponent
         private string AudioUrl = "";
 
         /// <summary>
-        /// Sample rate in hertz, bit rate shown with a "k" suffix, and channel mode. In sd, 0 keeps
+        /// Sample rate in hertz, bit rate shown with a "k" suffix, and channel mode. In channels, 0 keeps
         /// the source channels, 1 is mono and 2 is stereo, matching the radio buttons' captions.
         /// </summary>
-        private int cy = 8000;
-        private int bt = 32;
-        private int sd =0;
+        private int sampleRate = 8000;
+        private int bitRate = 32;
+        private int channels =0;
         private async void ClickAution(object sender, RoutedEventArgs e)
         {
             // A press while the preview plays only stops it, through PlayAudio's stop branch.
@@ -77,7 +77,7 @@ namespace py.UserComponent.ToolsComponent
             {
                 // Values are passed as decimal strings. For example, indices 6 and 3 with stereo
                 // send "44100", "128" and "2".
-                result = FFmpegUtil.Extract(SelectAudioUrl, newFolderPath, cy+"",bt+"",sd + "");
+                result = FFmpegUtil.Extract(SelectAudioUrl, newFolderPath, sampleRate+"",bitRate+"",channels + "");
             });
 
             _mainWindow.CloseLoading();
@@ -126,7 +126,7 @@ namespace py.UserComponent.ToolsComponent
                 bool result = false;
                 await Task.Run(() =>
                 {
-                    result = FFmpegUtil.Extract(SelectAudioUrl, SavePath, cy + "", bt + "", sd + "");
+                    result = FFmpegUtil.Extract(SelectAudioUrl, SavePath, sampleRate + "", bitRate + "", channels + "");
                 });
                 _mainWindow.CloseLoading();
                 if (result)
@@ -203,22 +203,22 @@ namespace py.UserComponent.ToolsComponent
         }
         /// <summary>
         /// The channel buttons share one group, so exactly one is checked. The first is checked in
-        /// the XAML, which matches sd's starting value of 0.
+        /// the XAML, which matches the starting value 0 of channels.
         /// </summary>
         private void ClickType1(object sender, RoutedEventArgs e)
         {
-            sd = 0;
+            channels = 0;
 
         }
         private void ClickType2(object sender, RoutedEventArgs e)
         {
-            sd = 1;
+            channels = 1;
 
         }
 
         private void ClickType3(object sender, RoutedEventArgs e)
         {
-            sd = 2;
+            channels = 2;
         }
         private void cyChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
@@ -227,8 +227,8 @@ namespace py.UserComponent.ToolsComponent
             // whole position passes; for example, position 6 gives 44100.
             if (value < GetSampleRates().Count)
             {
-                cy = GetSampleRates()[value];
-                cyText.Text = cy + "hz";
+                sampleRate = GetSampleRates()[value];
+                cyText.Text = sampleRate + "hz";
             }
         }
         private void btChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -236,8 +236,8 @@ namespace py.UserComponent.ToolsComponent
             int value = (int)btSlider.Value;
             if (value < GetBitRates().Count)
             {
-                bt = GetBitRates()[value];
-                btText.Text = bt + "k";
+                bitRate = GetBitRates()[value];
+                btText.Text = bitRate + "k";
             }
         }
 
