@@ -36,7 +36,7 @@ namespace py.UserComponent.ToolsComponent
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(1);
+            StartWork(1);
         }
         /// <summary>
         /// Export runs the same server job as preview and differs only in the Type passed, so each
@@ -49,13 +49,13 @@ namespace py.UserComponent.ToolsComponent
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(2);
+            StartWork(2);
         }
         /// <summary>
         /// Type 1 plays the result and any other value downloads it. The loading overlay is closed
         /// only after the await returns, so an exception from SmallTools would leave it showing.
         /// </summary>
-        private async void StratWork(int Type)
+        private async void StartWork(int Type)
         {
             _mainWindow.ShowLoading();
             // The slider gives milliseconds and the server field takes seconds, e.g. 120 ms is

@@ -50,7 +50,7 @@ namespace py.UserComponent.ToolsComponent
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(1);
+            StartWork(1);
         }
         private void ClickExport(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -59,13 +59,13 @@ namespace py.UserComponent.ToolsComponent
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            StratWork(2);
+            StartWork(2);
         }
         /// <summary>
         /// Same flow as the pause tool but with workType 1. The volume value is sent as a string
         /// such as "3".
         /// </summary>
-        private async void StratWork(int Type)
+        private async void StartWork(int Type)
         {
             _mainWindow.ShowLoading();
             JObject json = new JObject
