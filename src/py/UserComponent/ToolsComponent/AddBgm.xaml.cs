@@ -84,7 +84,7 @@ namespace py.UserComponent.ToolsComponent
             // The mix lasts as long as the music plays. For a 60-second recording with a 5-second
             // delay and 3 seconds of continuation, 5 + 3 + 60 gives 68 seconds.
             int musicSeconds = Delay+ Continuation+ TotalTime;
-            string newFolderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
+            string previewPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
 
             bool result = false;
             // FFmpeg runs on a worker thread so the UI thread stays free to show the loading
@@ -92,13 +92,13 @@ namespace py.UserComponent.ToolsComponent
             // to the UI thread.
             await Task.Run(() =>
             {
-                result = FFmpegUtil.AddBgm(SelectAudioUrl, SelectBgmUrl, newFolderPath, AudioVolume, BgmVolume, Delay, musicSeconds);
+                result = FFmpegUtil.AddBgm(SelectAudioUrl, SelectBgmUrl, previewPath, AudioVolume, BgmVolume, Delay, musicSeconds);
             });
 
             _mainWindow.CloseLoading();
             if (result)
             {
-                PlayAudio(newFolderPath);
+                PlayAudio(previewPath);
             }
             else
             {

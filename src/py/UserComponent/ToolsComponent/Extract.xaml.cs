@@ -69,7 +69,7 @@ namespace py.UserComponent.ToolsComponent
 
             _mainWindow.ShowLoading("");
 
-            string newFolderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
+            string previewPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
             
             bool result = false;
 
@@ -77,13 +77,13 @@ namespace py.UserComponent.ToolsComponent
             {
                 // Values are passed as decimal strings. For example, indices 6 and 3 with stereo
                 // send "44100", "128" and "2".
-                result = FFmpegUtil.Extract(SelectAudioUrl, newFolderPath, sampleRate+"",bitRate+"",channels + "");
+                result = FFmpegUtil.Extract(SelectAudioUrl, previewPath, sampleRate+"",bitRate+"",channels + "");
             });
 
             _mainWindow.CloseLoading();
             if (result)
             {
-                PlayAudio(newFolderPath);
+                PlayAudio(previewPath);
             }
             else
             {

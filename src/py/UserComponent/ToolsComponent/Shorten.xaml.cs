@@ -109,18 +109,18 @@ namespace py.UserComponent.ToolsComponent
 
             // Every preview reuses this file name in the program folder, and the volume panel
             // builds the same path, so each preview run overwrites the last one.
-            string newFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
+            string previewPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
             bool result = false;
             await Task.Run(() =>
             {
-                result = FFmpegUtil.Shorten(SelectAudioUrl, newFolderPath, pauseMs);
+                result = FFmpegUtil.Shorten(SelectAudioUrl, previewPath, pauseMs);
             });
 
             _mainWindow.CloseLoading();
 
             if (result)
             {
-                PlayAudio(newFolderPath);
+                PlayAudio(previewPath);
             }
             else
             {

@@ -94,18 +94,18 @@ namespace py.UserComponent.ToolsComponent
 
             // This is the same preview path the pause tool uses, so a preview from either panel
             // replaces the other's file.
-            string newFolderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
+            string previewPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "试听.mp3");
             bool result = false;
             await Task.Run(() =>
             {
-                result = FFmpegUtil.Volume(SelectAudioUrl, newFolderPath, volume);
+                result = FFmpegUtil.Volume(SelectAudioUrl, previewPath, volume);
             });
 
             _mainWindow.CloseLoading();
 
             if (result)
             {
-                PlayAudio(newFolderPath);
+                PlayAudio(previewPath);
             }
             else
             {
