@@ -64,8 +64,7 @@ namespace py.UserComponent.ToolsComponent
                 {
                     using (AudioFileReader audioFile = new AudioFileReader(SelectVideoUrl))
                     {
-                        int duration = (int)audioFile.TotalTime.TotalMilliseconds;
-                        TotalMilliseconds = duration;
+                        TotalMilliseconds = (int)audioFile.TotalTime.TotalMilliseconds;
                     }
                 }
                 catch (Exception)
