@@ -44,7 +44,7 @@ namespace sylelix.UserComponent.ToolsComponent {
         private int TotalTime;
         private MainWindow _mainWindow = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Cast<System.Windows.Window>(System.Windows.Application.Current.Windows), window => window is MainWindow) as MainWindow;
         private string SelectAudioUrl = "";
-        private string SelectAudioUrl2 = "";
+        private string SelectBgmUrl = "";
         private string AudioUrl = "";
         /// <summary>
         /// A multiplier string, kept as text because it is sent as is. It starts at "1", matching
@@ -62,7 +62,7 @@ namespace sylelix.UserComponent.ToolsComponent {
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            if (SelectAudioUrl2 == "") {
+            if (SelectBgmUrl == "") {
                 System.Windows.MessageBox.Show("请选择背景音乐...");
                 return;
             }
@@ -74,7 +74,7 @@ namespace sylelix.UserComponent.ToolsComponent {
                 System.Windows.MessageBox.Show("请先选择音频...");
                 return;
             }
-            if (SelectAudioUrl2 == "") {
+            if (SelectBgmUrl == "") {
                 System.Windows.MessageBox.Show("请选择背景音乐...");
                 return;
             }
@@ -92,7 +92,7 @@ namespace sylelix.UserComponent.ToolsComponent {
             // Delay 3, Continuation 2 and TotalTime 10 give 15, sent as 15000 ms.
             int totalSeconds = Delay + Continuation + TotalTime;
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.SmallTools(new Newtonsoft.Json.Linq.JObject {
-                { "bgmurl", SelectAudioUrl2 },
+                { "bgmurl", SelectBgmUrl },
                 { "volume", AudioVolume },
                 { "bgmVolume", BgmVolume },
                 { "musicSeconds", totalSeconds * 1000 },
@@ -153,7 +153,7 @@ namespace sylelix.UserComponent.ToolsComponent {
             // slot.
             System.Collections.Generic.Dictionary<string, string> file = sylelix.Utils.UpdateFile.UpdateSingleType("mp3");
             if (file["FileName"] != "FileNameIsNo") {
-                SelectAudioUrl2 = file["FileUrl"];
+                SelectBgmUrl = file["FileUrl"];
                 TwoAudio.Text = file["FileName"];
             }
         }
@@ -191,7 +191,7 @@ namespace sylelix.UserComponent.ToolsComponent {
         /// <summary>
         /// The channel code for the request. It defaults to 0, the "default" option.
         /// </summary>
-        private int sd;
+        private int channels;
         private MainWindow _mainWindow = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Cast<System.Windows.Window>(System.Windows.Application.Current.Windows), window => window is MainWindow) as MainWindow;
         private string SelectAudioUrl = "";
         private string AudioUrl = "";
@@ -199,8 +199,8 @@ namespace sylelix.UserComponent.ToolsComponent {
         /// The starting values match the sliders' initial Value in the markup. Nothing is sent
         /// until a slider changes.
         /// </summary>
-        private int cy = 8000;
-        private int bt = 32;
+        private int sampleRate = 8000;
+        private int bitRate = 32;
 
         public Extract() {
             InitializeComponent();
@@ -229,9 +229,9 @@ namespace sylelix.UserComponent.ToolsComponent {
         private async void StartWork(int Type) {
             _mainWindow.ShowLoading();
             Newtonsoft.Json.Linq.JObject result = await sylelix.Api.RequestApi.SmallTools(new Newtonsoft.Json.Linq.JObject {
-                { "channels", sd },
-                { "samplingRate", cy },
-                { "bitRate", bt },
+                { "channels", channels },
+                { "samplingRate", sampleRate },
+                { "bitRate", bitRate },
                 { "mp3url", SelectAudioUrl },
                 { "workType", 2 }
             });
@@ -269,28 +269,28 @@ namespace sylelix.UserComponent.ToolsComponent {
         private void ClickType1(object sender, System.Windows.RoutedEventArgs e) {
             // The channel codes follow the radio order: 0 for default, 1 for mono and 2 for
             // stereo. A value of 0 matches the default that is checked in the markup.
-            sd = 0;
+            channels = 0;
         }
 
         private void ClickType2(object sender, System.Windows.RoutedEventArgs e) {
-            sd = 1;
+            channels = 1;
         }
 
         private void ClickType3(object sender, System.Windows.RoutedEventArgs e) {
-            sd = 2;
+            channels = 2;
         }
 
         private void cyChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e) {
             // This slider has no tick snapping, so the cast truncates. A value of 8000.7 becomes
             // 8000.
-            cy = (int)cySlider.Value;
-            cyText.Text = cy.ToString() + "hz";
+            sampleRate = (int)cySlider.Value;
+            cyText.Text = sampleRate.ToString() + "hz";
         }
 
         private void btChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e) {
             // There is no snapping here either, so 128.9 is sent as 128.
-            bt = (int)btSlider.Value;
-            btText.Text = bt.ToString() + "k";
+            bitRate = (int)btSlider.Value;
+            btText.Text = bitRate.ToString() + "k";
         }
     }
     public partial class ExtractAudio : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
