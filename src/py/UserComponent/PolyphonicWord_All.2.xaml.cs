@@ -29,10 +29,10 @@ namespace py.UserComponent
 		{
 			InitializeComponent();
 			this.Loaded += PolyphonicWord_All_Loaded;
-			SizeChanged += MainWindow_SizeChanged;
+			SizeChanged += PolyphonicWord_All_SizeChanged;
 		}
 
-		private void MainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
+		private void PolyphonicWord_All_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 
 			var h = ActualHeight;

@@ -30,11 +30,11 @@ namespace py.UserComponent
         {
             InitializeComponent();
             Loaded += PolyphonicWord_All_Loaded;
-            SizeChanged += MainWindow_SizeChanged;
+            SizeChanged += PolyphonicWord_All_SizeChanged;
         }
 
 
-        private void MainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void PolyphonicWord_All_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             polyphonicWord_AllRoot.Height = this.ActualHeight * 0.8;
         }
