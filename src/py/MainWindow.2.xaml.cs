@@ -173,8 +173,8 @@ namespace py {
         //本地菜单选中状态更新
         private void checkedMenu(object sender, RoutedEventArgs e) {
             //首先停止所有播放的语音
-            NAudioPlayerUtil.Instance.DisPose();
-            NAudioBgmPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
+            NAudioBgmPlayerUtil.Instance.Dispose();
             this.works.GoBack(null, null);
             this.cutAudio.Playing(null, null);
             //获取menu

@@ -188,9 +188,9 @@ namespace py
         /// </summary>
         private void checkedMenu(object sender, RoutedEventArgs e)
         {
-            NAudioPlayerUtil.Instance.DisPose();
-            NAudioBgmPlayerUtil.Instance.DisPose();
-            AudioPlayer.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
+            NAudioBgmPlayerUtil.Instance.Dispose();
+            AudioPlayer.Instance.Dispose();
             works.GoBack(null,null);
             cutAudio.Playing(null,null);
             // The menu number is taken from the button's DataContext image path set in XAML. For

@@ -20,7 +20,7 @@ namespace py.CkPlayer
 
         public void Play(string url, bool isSynth = false)
         {
-            DisPose();
+            Dispose();
             StreamMediaFoundationReader reader = new StreamMediaFoundationReader(new MemoryStream(File.ReadAllBytes(url)));
             player = new WaveOutEvent();
             player.Init(reader);
@@ -31,7 +31,7 @@ namespace py.CkPlayer
         /// <summary>
         /// 释放执行播放
         /// </summary>
-        public void DisPose()
+        public void Dispose()
         {
             player.Stop();
             player.Dispose();

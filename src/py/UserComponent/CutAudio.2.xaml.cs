@@ -195,7 +195,7 @@ namespace py.UserComponent
         private async void StartWork(int Type)
         {
             ChangePlayStatus("-1");
-            py.Utils.NAudioPlayerUtil.Instance.DisPose();
+            py.Utils.NAudioPlayerUtil.Instance.Dispose();
             _mainWindow.ShowLoading();
             int Start, End;
             try

@@ -152,7 +152,7 @@ namespace py.UserComponent
         #region 停止背景音乐播放
         private void BackgroundMusic_StopPlayMusic()
         {
-            NAudioPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
         }
         #endregion
 
@@ -293,7 +293,7 @@ namespace py.UserComponent
 
             // Stops any background music preview started through NAudioPlayerUtil before the mixed
             // audio opens, so the two do not play together.
-            NAudioPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
 
             // The paused or finished preview is released before the new one opens.
             dt?.Stop();

@@ -45,7 +45,7 @@ namespace py.Utils
         /// <summary>
         /// 释放执行播放
         /// </summary>
-        public void DisPose()
+        public void Dispose()
         {
             if (player != null)
             {

@@ -46,7 +46,7 @@ namespace py.Utils
         /// <summary>
         /// 释放执行播放
         /// </summary>
-        public void DisPose()
+        public void Dispose()
         {
             if (player != null)
             {

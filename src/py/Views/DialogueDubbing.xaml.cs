@@ -98,13 +98,13 @@ namespace py.Views
             _mainWindow.ShowDubbingAnchor();
             // The shared player is disposed whenever the user goes to pick a voice or background
             // music, so an earlier audition does not keep playing.
-            NAudioPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
         }
 
         private void ShowBackground(object sender, RoutedEventArgs e)
         {
             _mainWindow.ShowBackgroundMusic();
-            NAudioPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
         }
 
         private void DialogueAudition(object sender, RoutedEventArgs e)
@@ -333,9 +333,9 @@ namespace py.Views
         }
         private void Playing(object sender, RoutedEventArgs e)
         {
-            NAudioPlayerUtil.Instance.DisPose();
-            NAudioBgmPlayerUtil.Instance.DisPose();
-            NAudioDialoguePlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
+            NAudioBgmPlayerUtil.Instance.Dispose();
+            NAudioDialoguePlayerUtil.Instance.Dispose();
             ChangePlayStatus("-1");
         }
         private async void PlayStopped()

@@ -90,7 +90,7 @@ namespace py.Views
                 {
                     ChangePlayStatus("-1");
 
-                    NAudioBgmPlayerUtil.Instance.DisPose();
+                    NAudioBgmPlayerUtil.Instance.Dispose();
 
                 }
                 else
@@ -591,7 +591,7 @@ namespace py.Views
 
             _mainWindow.CloseBackgroundMusic();
             _mainWindow.ShowBackgroundMusic();
-            NAudioPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
         }
 
         public void BackgroundMusic_Change(BackgroundMusicModel backgroundMusicModel_)
@@ -812,8 +812,8 @@ namespace py.Views
         {
             // Releases both players and shows the preview button again. Every failure path uses
             // this as its reset.
-            NAudioPlayerUtil.Instance.DisPose();
-            NAudioBgmPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
+            NAudioBgmPlayerUtil.Instance.Dispose();
             ChangePlayStatus("-1");
         }
 
@@ -825,7 +825,7 @@ namespace py.Views
             // stopped.
             if (splitData.totalFrames == 1)
             {
-                NAudioBgmPlayerUtil.Instance.DisPose();
+                NAudioBgmPlayerUtil.Instance.Dispose();
                 return;
             }
             // 播放
@@ -843,7 +843,7 @@ namespace py.Views
             }
             else
             {
-                NAudioBgmPlayerUtil.Instance.DisPose();
+                NAudioBgmPlayerUtil.Instance.Dispose();
             }
 
             // 合成
@@ -1037,7 +1037,7 @@ namespace py.Views
             this.showSvipSavePopup.IsOpen = false;
 
             _mainWindow.ShowDubbingAnchor();
-            NAudioPlayerUtil.Instance.DisPose();
+            NAudioPlayerUtil.Instance.Dispose();
         }
     }
 
