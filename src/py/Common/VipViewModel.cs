@@ -70,11 +70,12 @@ namespace py.Common
                 JObject queryProductInfoResult = await RequestApi.queryProductInfo();
                 JArray data = (JArray)queryProductInfoResult["product"];
                 int dataLength = data.Count;
-                int j = 0;
-                // j counts type "2", jj counts type "3" in SVipInfoModels, and k counts type "3" in
-                // SVipInfoModels_ starting at 1. Index 0 there is kept for the type "4" entry.
-                int jj = 0;
-                int k = 1;
+                int vipIndex = 0;
+                // vipIndex counts type "2", svipIndex counts type "3" in SVipInfoModels, and
+                // svipListIndex counts type "3" in SVipInfoModels_ starting at 1. Index 0 there is
+                // kept for the type "4" entry.
+                int svipIndex = 0;
+                int svipListIndex = 1;
                 // Example in array order: A(3), B(2), C(3), D(4). The walk meets D first and inserts
                 // it at position 0, selected. C then gets index 0 and is selected in SVipInfoModels,
                 // and gets index 1 in SVipInfoModels_. B gets index 0 in VipInfoModels and is
@@ -85,7 +86,7 @@ namespace py.Common
                     // Any productType other than "2", "3" or "4" is skipped.
                     if (item["productType"].ToString().Equals("2"))
                     {
-                        int index = j++;
+                        int index = vipIndex++;
                         bool isSelected = false;
                         if (index == 0)
                         {
@@ -95,8 +96,8 @@ namespace py.Common
                     }
                     else if (item["productType"].ToString().Equals("3"))
                     {
-                        int index1 = jj++;
-                        int index2 = k++;
+                        int index1 = svipIndex++;
+                        int index2 = svipListIndex++;
                         bool isSelected = false;
                         if (index1 == 0)
                         {
